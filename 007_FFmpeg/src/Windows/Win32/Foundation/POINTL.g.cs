@@ -1,0 +1,9 @@
+namespace Windows.Win32.Foundation;
+
+[global::System.CodeDom.Compiler.GeneratedCode("Microsoft.Windows.CsWin32", "0.3.106+a37a0b4b70")]
+internal struct POINTL
+{
+    internal int x;
+
+    internal int y;
+}

@@ -1,0 +1,231 @@
+#pragma warning disable 1591
+
+namespace Windows.Win32.Graphics.Gdi;
+
+[System.Diagnostics.DebuggerDisplay("{Value}")]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Windows.CsWin32", "0.3.217+533aa1bddf.RR")]
+internal readonly partial struct HMONITOR : System.IEquatable<HMONITOR>
+{
+	/// <summary>
+	/// <para>Gets the value of the current instance</para>
+	/// </summary>
+	internal readonly unsafe void* Value;
+
+	/// <summary>
+	/// <para>Initializes a new instance of the type</para>
+	/// </summary>
+	/// <param name="value"><para>The value</para></param>
+	internal unsafe HMONITOR(void* value)
+	{
+		Value = value;
+	}
+
+	/// <summary>
+	/// <para>Initializes a new instance of the type</para>
+	/// </summary>
+	/// <param name="value"><para>The value</para></param>
+	internal unsafe HMONITOR(nint value)
+		: this((void*)value) { }
+
+	/// <summary>
+	/// <para>Creates an instance containing the value Null</para>
+	/// </summary>
+	internal static Windows.Win32.Graphics.Gdi.HMONITOR Null => new Windows.Win32.Graphics.Gdi.HMONITOR();
+
+	/// <summary>
+	/// <para>Determines whether the current instance is Null</para>
+	/// </summary>
+	internal unsafe bool IsNull => (nuint)Value == 0;
+
+	/// <summary>
+	/// <para>See the related API method.</para>
+	/// </summary>
+	/// <param name="value"><para>A <see cref="Windows.Win32.Graphics.Gdi.HMONITOR" /> instance.</para></param>
+	/// <returns><para>The value represented as a <see cref="void*" />.</para></returns>
+	public static unsafe implicit operator void*(Windows.Win32.Graphics.Gdi.HMONITOR value) => value.Value;
+
+	/// <summary>
+	/// <para>See the related API method.</para>
+	/// </summary>
+	/// <param name="value"><para>A <see cref="void*" /> value.</para></param>
+	/// <returns><para>The value wrapped as a <see cref="Windows.Win32.Graphics.Gdi.HMONITOR" />.</para></returns>
+	public static unsafe explicit operator Windows.Win32.Graphics.Gdi.HMONITOR(void* value) => new Windows.Win32.Graphics.Gdi.HMONITOR(value);
+
+	/// <summary>
+	/// <para>Determines whether two <see cref="Windows.Win32.Graphics.Gdi.HMONITOR" /> values are equal.</para>
+	/// </summary>
+	/// <param name="left"><para>The first value to compare.</para></param>
+	/// <param name="right"><para>The second value to compare.</para></param>
+	/// <returns><para><see langword="true" /> if <paramref name="left" /> is equal to <paramref name="right" />; otherwise, <see langword="false" />.</para></returns>
+	public static unsafe bool operator ==(Windows.Win32.Graphics.Gdi.HMONITOR left, Windows.Win32.Graphics.Gdi.HMONITOR right) => left.Value == right.Value;
+
+	/// <summary>
+	/// <para>Determines whether two <see cref="Windows.Win32.Graphics.Gdi.HMONITOR" /> values are not equal.</para>
+	/// </summary>
+	/// <param name="left"><para>The first value to compare.</para></param>
+	/// <param name="right"><para>The second value to compare.</para></param>
+	/// <returns><para><see langword="true" /> if <paramref name="left" /> is not equal to <paramref name="right" />; otherwise, <see langword="false" />.</para></returns>
+	public static bool operator !=(Windows.Win32.Graphics.Gdi.HMONITOR left, Windows.Win32.Graphics.Gdi.HMONITOR right) => !(left == right);
+
+	/// <summary>
+	/// <para>Determines whether the current instance is equal to another instance of the same type.</para>
+	/// </summary>
+	/// <param name="other"><para>An object to compare with the current instance.</para></param>
+	/// <returns><para><see langword="true" /> if the current instance is equal to <paramref name="other" />; otherwise, <see langword="false" />.</para></returns>
+	public unsafe bool Equals(HMONITOR other) => Value == other.Value;
+
+	/// <summary>
+	/// <para>Determines whether the specified object is equal to the current instance.</para>
+	/// </summary>
+	/// <param name="obj"><para>The object to compare with the current instance.</para></param>
+	/// <returns><para><see langword="true" /> if the specified object is equal to the current instance; otherwise, <see langword="false" />.</para></returns>
+	public override bool Equals(object? obj) => obj is Windows.Win32.Graphics.Gdi.HMONITOR other && Equals(other);
+
+	/// <summary>
+	/// <para>Returns the hash code for the current instance.</para>
+	/// </summary>
+	/// <returns><para>A 32-bit signed integer hash code.</para></returns>
+	public override unsafe int GetHashCode() => unchecked((int)((nint)Value));
+
+	/// <summary>
+	/// <para>Returns the string representation of the current instance.</para>
+	/// </summary>
+	/// <returns><para>The string representation of the current instance.</para></returns>
+	public override unsafe string ToString() => string.Format("0x{0:x}", (nuint)Value);
+
+	/// <summary>
+	/// <para>See the related API method.</para>
+	/// </summary>
+	/// <param name="value"><para>A <see cref="Windows.Win32.Graphics.Gdi.HMONITOR" /> instance.</para></param>
+	/// <returns><para>The value represented as a <see cref="System.IntPtr" />.</para></returns>
+	public static unsafe implicit operator System.IntPtr(Windows.Win32.Graphics.Gdi.HMONITOR value) => new System.IntPtr(value.Value);
+
+	/// <summary>
+	/// <para>See the related API method.</para>
+	/// </summary>
+	/// <param name="value"><para>A <see cref="System.IntPtr" /> value.</para></param>
+	/// <returns><para>The value wrapped as a <see cref="Windows.Win32.Graphics.Gdi.HMONITOR" />.</para></returns>
+	public static unsafe explicit operator Windows.Win32.Graphics.Gdi.HMONITOR(System.IntPtr value) => new Windows.Win32.Graphics.Gdi.HMONITOR(value.ToPointer());
+
+	/// <summary>
+	/// <para>See the related API method.</para>
+	/// </summary>
+	/// <param name="value"><para>A <see cref="System.UIntPtr" /> value.</para></param>
+	/// <returns><para>The value wrapped as a <see cref="Windows.Win32.Graphics.Gdi.HMONITOR" />.</para></returns>
+	public static unsafe explicit operator Windows.Win32.Graphics.Gdi.HMONITOR(System.UIntPtr value) => new Windows.Win32.Graphics.Gdi.HMONITOR(value.ToPointer());
+
+}
+
+[System.Diagnostics.DebuggerDisplay("{Value}")]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Windows.CsWin32", "0.3.217+533aa1bddf.RR")]
+internal readonly partial struct HDC : System.IEquatable<HDC>
+{
+	/// <summary>
+	/// <para>Gets the value of the current instance</para>
+	/// </summary>
+	internal readonly unsafe void* Value;
+
+	/// <summary>
+	/// <para>Initializes a new instance of the type</para>
+	/// </summary>
+	/// <param name="value"><para>The value</para></param>
+	internal unsafe HDC(void* value)
+	{
+		Value = value;
+	}
+
+	/// <summary>
+	/// <para>Initializes a new instance of the type</para>
+	/// </summary>
+	/// <param name="value"><para>The value</para></param>
+	internal unsafe HDC(nint value)
+		: this((void*)value) { }
+
+	/// <summary>
+	/// <para>Creates an instance containing the value Null</para>
+	/// </summary>
+	internal static Windows.Win32.Graphics.Gdi.HDC Null => new Windows.Win32.Graphics.Gdi.HDC();
+
+	/// <summary>
+	/// <para>Determines whether the current instance is Null</para>
+	/// </summary>
+	internal unsafe bool IsNull => (nuint)Value == 0;
+
+	/// <summary>
+	/// <para>See the related API method.</para>
+	/// </summary>
+	/// <param name="value"><para>A <see cref="Windows.Win32.Graphics.Gdi.HDC" /> instance.</para></param>
+	/// <returns><para>The value represented as a <see cref="void*" />.</para></returns>
+	public static unsafe implicit operator void*(Windows.Win32.Graphics.Gdi.HDC value) => value.Value;
+
+	/// <summary>
+	/// <para>See the related API method.</para>
+	/// </summary>
+	/// <param name="value"><para>A <see cref="void*" /> value.</para></param>
+	/// <returns><para>The value wrapped as a <see cref="Windows.Win32.Graphics.Gdi.HDC" />.</para></returns>
+	public static unsafe explicit operator Windows.Win32.Graphics.Gdi.HDC(void* value) => new Windows.Win32.Graphics.Gdi.HDC(value);
+
+	/// <summary>
+	/// <para>Determines whether two <see cref="Windows.Win32.Graphics.Gdi.HDC" /> values are equal.</para>
+	/// </summary>
+	/// <param name="left"><para>The first value to compare.</para></param>
+	/// <param name="right"><para>The second value to compare.</para></param>
+	/// <returns><para><see langword="true" /> if <paramref name="left" /> is equal to <paramref name="right" />; otherwise, <see langword="false" />.</para></returns>
+	public static unsafe bool operator ==(Windows.Win32.Graphics.Gdi.HDC left, Windows.Win32.Graphics.Gdi.HDC right) => left.Value == right.Value;
+
+	/// <summary>
+	/// <para>Determines whether two <see cref="Windows.Win32.Graphics.Gdi.HDC" /> values are not equal.</para>
+	/// </summary>
+	/// <param name="left"><para>The first value to compare.</para></param>
+	/// <param name="right"><para>The second value to compare.</para></param>
+	/// <returns><para><see langword="true" /> if <paramref name="left" /> is not equal to <paramref name="right" />; otherwise, <see langword="false" />.</para></returns>
+	public static bool operator !=(Windows.Win32.Graphics.Gdi.HDC left, Windows.Win32.Graphics.Gdi.HDC right) => !(left == right);
+
+	/// <summary>
+	/// <para>Determines whether the current instance is equal to another instance of the same type.</para>
+	/// </summary>
+	/// <param name="other"><para>An object to compare with the current instance.</para></param>
+	/// <returns><para><see langword="true" /> if the current instance is equal to <paramref name="other" />; otherwise, <see langword="false" />.</para></returns>
+	public unsafe bool Equals(HDC other) => Value == other.Value;
+
+	/// <summary>
+	/// <para>Determines whether the specified object is equal to the current instance.</para>
+	/// </summary>
+	/// <param name="obj"><para>The object to compare with the current instance.</para></param>
+	/// <returns><para><see langword="true" /> if the specified object is equal to the current instance; otherwise, <see langword="false" />.</para></returns>
+	public override bool Equals(object? obj) => obj is Windows.Win32.Graphics.Gdi.HDC other && Equals(other);
+
+	/// <summary>
+	/// <para>Returns the hash code for the current instance.</para>
+	/// </summary>
+	/// <returns><para>A 32-bit signed integer hash code.</para></returns>
+	public override unsafe int GetHashCode() => unchecked((int)((nint)Value));
+
+	/// <summary>
+	/// <para>Returns the string representation of the current instance.</para>
+	/// </summary>
+	/// <returns><para>The string representation of the current instance.</para></returns>
+	public override unsafe string ToString() => string.Format("0x{0:x}", (nuint)Value);
+
+	/// <summary>
+	/// <para>See the related API method.</para>
+	/// </summary>
+	/// <param name="value"><para>A <see cref="Windows.Win32.Graphics.Gdi.HDC" /> instance.</para></param>
+	/// <returns><para>The value represented as a <see cref="System.IntPtr" />.</para></returns>
+	public static unsafe implicit operator System.IntPtr(Windows.Win32.Graphics.Gdi.HDC value) => new System.IntPtr(value.Value);
+
+	/// <summary>
+	/// <para>See the related API method.</para>
+	/// </summary>
+	/// <param name="value"><para>A <see cref="System.IntPtr" /> value.</para></param>
+	/// <returns><para>The value wrapped as a <see cref="Windows.Win32.Graphics.Gdi.HDC" />.</para></returns>
+	public static unsafe explicit operator Windows.Win32.Graphics.Gdi.HDC(System.IntPtr value) => new Windows.Win32.Graphics.Gdi.HDC(value.ToPointer());
+
+	/// <summary>
+	/// <para>See the related API method.</para>
+	/// </summary>
+	/// <param name="value"><para>A <see cref="System.UIntPtr" /> value.</para></param>
+	/// <returns><para>The value wrapped as a <see cref="Windows.Win32.Graphics.Gdi.HDC" />.</para></returns>
+	public static unsafe explicit operator Windows.Win32.Graphics.Gdi.HDC(System.UIntPtr value) => new Windows.Win32.Graphics.Gdi.HDC(value.ToPointer());
+
+}

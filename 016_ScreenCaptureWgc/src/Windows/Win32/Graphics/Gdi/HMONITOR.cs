@@ -1,0 +1,49 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Diagnostics;
+
+using Windows.Win32.Foundation;
+using Windows.Win32.Graphics.Dxgi;
+
+namespace Windows.Win32.Graphics.Gdi;
+
+[DebuggerDisplay("{Value}")]
+[GeneratedCode("Microsoft.Windows.CsWin32", "0.3.217+533aa1bddf.RR")]
+internal readonly unsafe struct HMONITOR : IEquatable<HMONITOR>
+{
+    internal readonly void* Value;
+
+    internal HMONITOR(void* value)
+    {
+        Value = value;
+    }
+
+    internal static HMONITOR Null => new HMONITOR(null);
+
+    internal bool IsNull => Value is null;
+
+    public static implicit operator void*(HMONITOR value) => value.Value;
+
+    public static explicit operator HMONITOR(void* value) => new HMONITOR(value);
+
+    public static bool operator ==(HMONITOR left, HMONITOR right) => left.Value == right.Value;
+
+    public static bool operator !=(HMONITOR left, HMONITOR right) => !(left == right);
+
+    public bool Equals(HMONITOR other) => Value == other.Value;
+
+    public override bool Equals(object? obj) => obj is HMONITOR other && Equals(other);
+
+    public override int GetHashCode() => unchecked((int)Value);
+
+    public override string ToString() => $"0x{(nuint)Value:x}";
+
+    internal HMONITOR(nint value) : this((void*)value)
+    {
+    }
+
+    public static implicit operator nint(HMONITOR value) => (nint)value.Value;
+
+    public static explicit operator HMONITOR(nint value) => new HMONITOR(value);
+    public static explicit operator HMONITOR(nuint value) => new HMONITOR((void*)value);
+}

@@ -1,0 +1,12 @@
+namespace VideoModule
+{
+    /// <summary>
+    /// State of a recording pipeline.
+    /// </summary>
+    internal enum PipelineState
+    {
+        Stopped,
+        Running,
+        Paused,
+    }
+}

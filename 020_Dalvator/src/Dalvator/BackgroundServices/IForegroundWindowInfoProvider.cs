@@ -1,0 +1,6 @@
+namespace Dalvator.BackgroundServices;
+
+public interface IForegroundWindowInfoProvider
+{
+    string Title { get; }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Dalvator;
+
+[AttributeUsage(AttributeTargets.Property)]
+public sealed class NotLoggedAttribute : Attribute
+{
+    
+}
