@@ -1,3 +1,4 @@
+using NLog;
 using NLog.Config;
 
 namespace Logging;

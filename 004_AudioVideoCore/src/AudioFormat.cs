@@ -19,7 +19,7 @@ namespace AudioVideoCore
             if (channels <= 0)
                 throw new ArgumentOutOfRangeException(nameof(channels));
             // Unknown is rejected so that every format here has a defined sample size and layout.
-            if (sampleFormat == SampleFormat.Unknown)
+            if (sampleFormat == SampleFormat.None)
                 throw new ArgumentException(@"Sample format must be specified.", nameof(sampleFormat));
 
             SampleRate = sampleRate;

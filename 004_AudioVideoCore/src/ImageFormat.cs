@@ -20,7 +20,7 @@ namespace AudioVideoCore
                 throw new ArgumentOutOfRangeException(nameof(height));
             // Invalid is rejected here. Other format values are not checked until the plane count
             // is asked for.
-            if (pixelFormat == PixelFormat.Invalid)
+            if (pixelFormat == PixelFormat.None)
                 throw new ArgumentException("Pixel format must be specified.", nameof(pixelFormat));
 
             Width = width;

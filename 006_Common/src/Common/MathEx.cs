@@ -1,6 +1,6 @@
 using System;
 
-namespace VelreTix
+namespace Common
 {
     public static class MathEx
     {
@@ -8,7 +8,7 @@ namespace VelreTix
         /// Limits value to [min, max] and throws if min &gt; max. Clamp(12, 0, 10) returns 10, and
         /// Clamp(5, 0, 10) returns 5.
         /// </summary>
-        public static T Clamp<T>(T value, T min, T max)
+        public static T Clamp<T>(this T value, T min, T max)
             where T : IComparable<T>
         {
             if (min.CompareTo(max) > 0)

@@ -1,6 +1,6 @@
 using System;
 
-namespace PrintHelper
+namespace Common
 {
     /// <summary>
     /// Carries the name of the Win32 call that failed, with the underlying error as the inner
@@ -10,7 +10,7 @@ namespace PrintHelper
         :
         Exception
     {
-        public WinApiException(string message, Exception inner = null)
+        public WinApiException(string message, Exception? inner = null)
             : base(message, inner)
         {
         }
