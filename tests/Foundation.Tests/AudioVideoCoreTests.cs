@@ -1,0 +1,56 @@
+using System;
+using System.Runtime.InteropServices;
+using AudioVideoCore;
+using Xunit;
+
+namespace Foundation.Tests;
+
+public class AudioVideoCoreTests
+{
+    [Fact]
+    public void RmsOfFullScaleSquareWaveIsOneAndOfSilenceZero()
+    {
+        short[] square = { short.MaxValue, short.MinValue, short.MaxValue, short.MinValue };
+        var s16 = new AudioFormat(48000, 1, SampleFormat.S16);
+
+        Assert.Equal(1.0f, AudioLevelMeter.ComputeRms(MemoryMarshal.AsBytes<short>(square), s16), 3);
+        Assert.Equal(0.0f, AudioLevelMeter.ComputeRms(new byte[] { 128, 128 }, new AudioFormat(8000, 1, SampleFormat.U8)));
+        Assert.Equal(0.5f, AudioLevelMeter.ComputeRms(MemoryMarshal.AsBytes<float>(new[] { 0.5f, -0.5f }), new AudioFormat(8000, 2, SampleFormat.Float)));
+        Assert.Throws<ArgumentException>(() => AudioLevelMeter.ComputeRms(new byte[4], new AudioFormat(8000, 1, SampleFormat.FloatP)));
+    }
+
+    [Fact]
+    public void TimestampsInOtherTimeBasesCompareAndRescale()
+    {
+        var oneSecondInMs = new FrameTimestamp(1000, 1000);
+        var oneSecondIn90k = new FrameTimestamp(90000, 90000);
+
+        Assert.Equal(oneSecondInMs, oneSecondIn90k);
+        Assert.True(new FrameTimestamp(1001, 1000) > oneSecondIn90k);
+        Assert.Equal(48000, oneSecondInMs.Rescale(48000));
+        Assert.Equal(TimeSpan.FromMilliseconds(1500), new FrameTimestamp(3, 2).ToTimeSpan());
+        Assert.Throws<ArgumentOutOfRangeException>(() => new FrameTimestamp(1, 0));
+    }
+
+    [Fact]
+    public void FramePlanesAndSamplesFollowTheSampleFormat()
+    {
+        var planar = new AudioFrame(new AudioFormat(48000, 2, SampleFormat.FloatP), 480, default);
+        Assert.Equal(2, planar.Data.Count);
+        Assert.Equal(480 * 4, planar.Data[0].Length);
+
+        var packed = new AudioFrame(new AudioFormat(48000, 2, SampleFormat.S16), new byte[480 * 2 * 2], default);
+        Assert.Equal(480, packed.Samples);
+
+        Assert.Throws<ArgumentException>(() => new AudioFrame(new AudioFormat(48000, 2, SampleFormat.S16), new byte[6], default));
+        Assert.Throws<ArgumentException>(() => new AudioFrame(new AudioFormat(48000, 2, SampleFormat.S16P), new byte[8], default));
+    }
+
+    [Fact]
+    public void SilenceOfUnsignedSamplesIsTheMidpoint()
+    {
+        var silence = new SilentAudioFrame(new AudioFormat(8000, 2, SampleFormat.U8P), 4, default);
+        Assert.All(silence.Data, plane => Assert.All(plane.ToArray(), b => Assert.Equal(128, b)));
+        Assert.All(new SilentAudioFrame(new AudioFormat(8000, 1, SampleFormat.S16), 4, default).Data[0].ToArray(), b => Assert.Equal(0, b));
+    }
+}
