@@ -42,13 +42,13 @@ namespace FFmpeg
         /// </summary>
         public unsafe AudioEncoder(AudioFormat audioFormat, ILogger<AudioEncoder>? logger = null)
         {
-            this.logger = logger ?? NullLogger.Instance;
+            this.logger = (ILogger?)logger ?? NullLogger.Instance;
             this.audioFormat = audioFormat ?? throw new ArgumentNullException(nameof(audioFormat));
 
-            if (audioFormat.SampleFormat != SampleFormat.FloatPlanar)
+            if (audioFormat.SampleFormat != SampleFormat.FloatP)
             {
                 throw new NotSupportedException(
-                    $"AAC encoder only supports {SampleFormat.FloatPlanar} sample format.");
+                    $"AAC encoder only supports {SampleFormat.FloatP} sample format.");
             }
 
             // If any allocation fails, Dispose frees whatever was already allocated before the

@@ -41,7 +41,7 @@ namespace FFmpeg
             int outputFrameSize,
             ILogger<AudioFilter>? logger = null)
         {
-            this.logger = logger ?? NullLogger.Instance;
+            this.logger = (ILogger?)logger ?? NullLogger.Instance;
 
             if (microphoneInputAudioFormat == null && systemInputAudioFormat == null)
             {

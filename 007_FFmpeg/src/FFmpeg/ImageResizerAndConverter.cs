@@ -34,7 +34,7 @@ namespace FFmpeg
         /// <exception cref="FFmpegException">FFmpeg API problems.</exception>
         public unsafe ImageResizerAndConverter(ImageFormat inputImageFormat, ImageFormat outputImageFormat, string scaleAlgorithm, ILogger<ImageResizerAndConverter> logger = null)
         {
-            this.logger = logger ?? NullLogger.Instance;
+            this.logger = (ILogger?)logger ?? NullLogger.Instance;
             this.inputImageFormat = inputImageFormat ?? throw new ArgumentNullException(nameof(inputImageFormat));
             this.outputImageFormat = outputImageFormat ?? throw new ArgumentNullException(nameof(outputImageFormat));
 

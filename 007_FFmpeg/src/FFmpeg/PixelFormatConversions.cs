@@ -20,13 +20,13 @@ namespace FFmpeg
             // Only the formats listed are supported; any other value throws.
             switch (pixelFormat)
             {
-                case PixelFormat.NONE: return AVPixelFormat.AV_PIX_FMT_NONE;
+                case PixelFormat.None: return AVPixelFormat.AV_PIX_FMT_NONE;
                 case PixelFormat.BGRA: return AVPixelFormat.AV_PIX_FMT_BGRA;
-                case PixelFormat.BGR0: return AVPixelFormat.AV_PIX_FMT_BGR0;
-                // YUY2 and I420 are the in-house names for FFmpeg's YUYV422 and YUV420P layouts.
-                case PixelFormat.YUY2: return AVPixelFormat.AV_PIX_FMT_YUYV422;
+                // BGRX is FFmpeg's BGR0 layout.
+                case PixelFormat.BGRX: return AVPixelFormat.AV_PIX_FMT_BGR0;
+                case PixelFormat.YUYV422: return AVPixelFormat.AV_PIX_FMT_YUYV422;
                 case PixelFormat.NV12: return AVPixelFormat.AV_PIX_FMT_NV12;
-                case PixelFormat.I420: return AVPixelFormat.AV_PIX_FMT_YUV420P;
+                case PixelFormat.YUV420P: return AVPixelFormat.AV_PIX_FMT_YUV420P;
                 default: throw new InvalidOperationException($"Cannot convert {typeof(PixelFormat)}.{pixelFormat} to {typeof(AVPixelFormat)}.");
             }
         }
@@ -43,12 +43,12 @@ namespace FFmpeg
             // are added.
             switch (pixelFormat)
             {
-                case AVPixelFormat.AV_PIX_FMT_NONE: return PixelFormat.NONE;
+                case AVPixelFormat.AV_PIX_FMT_NONE: return PixelFormat.None;
                 case AVPixelFormat.AV_PIX_FMT_BGRA: return PixelFormat.BGRA;
-                case AVPixelFormat.AV_PIX_FMT_BGR0: return PixelFormat.BGR0;
-                case AVPixelFormat.AV_PIX_FMT_YUYV422: return PixelFormat.YUY2;
+                case AVPixelFormat.AV_PIX_FMT_BGR0: return PixelFormat.BGRX;
+                case AVPixelFormat.AV_PIX_FMT_YUYV422: return PixelFormat.YUYV422;
                 case AVPixelFormat.AV_PIX_FMT_NV12: return PixelFormat.NV12;
-                case AVPixelFormat.AV_PIX_FMT_YUV420P: return PixelFormat.I420;
+                case AVPixelFormat.AV_PIX_FMT_YUV420P: return PixelFormat.YUV420P;
                 // Frames in a native format not listed here cannot be wrapped as FFmpegRawImage.
                 default: throw new InvalidOperationException($"Cannot convert {typeof(AVPixelFormat)}.{pixelFormat} to {typeof(PixelFormat)}.");
             }

@@ -21,20 +21,20 @@ namespace FFmpeg
             // back unchanged.
             switch (sampleFormat)
             {
-                case SampleFormat.NONE: return AVSampleFormat.AV_SAMPLE_FMT_NONE;
+                case SampleFormat.None: return AVSampleFormat.AV_SAMPLE_FMT_NONE;
                 case SampleFormat.U8: return AVSampleFormat.AV_SAMPLE_FMT_U8;
                 case SampleFormat.S16: return AVSampleFormat.AV_SAMPLE_FMT_S16;
                 case SampleFormat.S32: return AVSampleFormat.AV_SAMPLE_FMT_S32;
-                case SampleFormat.FLT: return AVSampleFormat.AV_SAMPLE_FMT_FLT;
+                case SampleFormat.Float: return AVSampleFormat.AV_SAMPLE_FMT_FLT;
                 case SampleFormat.U8P: return AVSampleFormat.AV_SAMPLE_FMT_U8P;
                 case SampleFormat.S16P: return AVSampleFormat.AV_SAMPLE_FMT_S16P;
                 case SampleFormat.S32P: return AVSampleFormat.AV_SAMPLE_FMT_S32P;
-                case SampleFormat.FLTP: return AVSampleFormat.AV_SAMPLE_FMT_FLTP;
-                // FLT64 and FLT64P correspond to FFmpeg's DBL and DBLP names.
-                case SampleFormat.FLT64: return AVSampleFormat.AV_SAMPLE_FMT_DBL;
+                case SampleFormat.FloatP: return AVSampleFormat.AV_SAMPLE_FMT_FLTP;
+                // Double and DoubleP correspond to FFmpeg's DBL and DBLP names.
+                case SampleFormat.Double: return AVSampleFormat.AV_SAMPLE_FMT_DBL;
                 case SampleFormat.S64: return AVSampleFormat.AV_SAMPLE_FMT_S64;
                 case SampleFormat.S64P: return AVSampleFormat.AV_SAMPLE_FMT_S64P;
-                case SampleFormat.FLT64P: return AVSampleFormat.AV_SAMPLE_FMT_DBLP;
+                case SampleFormat.DoubleP: return AVSampleFormat.AV_SAMPLE_FMT_DBLP;
                 // Any value not listed, including future enum members, throws instead of picking a
                 // fallback format.
                 default: throw new InvalidOperationException($"Cannot convert {typeof(SampleFormat)}.{sampleFormat} to {typeof(AVSampleFormat)}.");
@@ -53,18 +53,18 @@ namespace FFmpeg
             // are added.
             switch (sampleFormat)
             {
-                case AVSampleFormat.AV_SAMPLE_FMT_NONE: return SampleFormat.NONE;
+                case AVSampleFormat.AV_SAMPLE_FMT_NONE: return SampleFormat.None;
                 case AVSampleFormat.AV_SAMPLE_FMT_U8: return SampleFormat.U8;
                 case AVSampleFormat.AV_SAMPLE_FMT_S16: return SampleFormat.S16;
                 case AVSampleFormat.AV_SAMPLE_FMT_S32: return SampleFormat.S32;
-                case AVSampleFormat.AV_SAMPLE_FMT_FLT: return SampleFormat.FLT;
-                case AVSampleFormat.AV_SAMPLE_FMT_DBL: return SampleFormat.FLT64;
+                case AVSampleFormat.AV_SAMPLE_FMT_FLT: return SampleFormat.Float;
+                case AVSampleFormat.AV_SAMPLE_FMT_DBL: return SampleFormat.Double;
                 case AVSampleFormat.AV_SAMPLE_FMT_U8P: return SampleFormat.U8P;
                 case AVSampleFormat.AV_SAMPLE_FMT_S16P: return SampleFormat.S16P;
                 case AVSampleFormat.AV_SAMPLE_FMT_S32P: return SampleFormat.S32P;
                 case AVSampleFormat.AV_SAMPLE_FMT_S64: return SampleFormat.S64;
-                case AVSampleFormat.AV_SAMPLE_FMT_FLTP: return SampleFormat.FLTP;
-                case AVSampleFormat.AV_SAMPLE_FMT_DBLP: return SampleFormat.FLT64P;
+                case AVSampleFormat.AV_SAMPLE_FMT_FLTP: return SampleFormat.FloatP;
+                case AVSampleFormat.AV_SAMPLE_FMT_DBLP: return SampleFormat.DoubleP;
                 case AVSampleFormat.AV_SAMPLE_FMT_S64P: return SampleFormat.S64P;
                 // Native formats with no in-house counterpart throw, so decoded frames in such
                 // formats cannot be wrapped.

@@ -61,7 +61,7 @@ public class VideoCapturer : SafeDisposable
         this.captureArea = captureArea;
         this.frameRate = frameRate;
         this.showMouse = showMouse;
-        ImageFormat = new ImageFormat(captureArea.Size, PixelFormat.Bgra);
+        ImageFormat = new ImageFormat(captureArea.Size, PixelFormat.BGRA);
 
         try
         {

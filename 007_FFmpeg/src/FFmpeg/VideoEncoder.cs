@@ -36,7 +36,7 @@ namespace FFmpeg
             ILogger<VideoEncoder>? logger = null)
         {
             // A null logger is replaced with a no-op one, so logging calls never need null checks.
-            this.logger = logger ?? NullLogger.Instance;
+            this.logger = (ILogger?)logger ?? NullLogger.Instance;
 
             this.imageFormat = imageFormat ?? throw new ArgumentNullException(nameof(imageFormat));
 

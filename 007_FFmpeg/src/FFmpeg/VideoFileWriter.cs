@@ -42,7 +42,7 @@ namespace FFmpeg
         /// <exception cref="FFmpegException">FFmpeg API problems.</exception>
         public unsafe VideoFileWriter(string filename, VideoEncoder videoEncoder, AudioEncoder audioEncoder, ILogger<VideoFileWriter> logger = null)
         {
-            this.logger = logger ?? NullLogger.Instance;
+            this.logger = (ILogger?)logger ?? NullLogger.Instance;
             this.filename = filename ?? throw new ArgumentNullException(nameof(filename));
 
             if (videoEncoder is null)

@@ -65,7 +65,7 @@ namespace FFmpeg
             string scaleAlgorithm,
             ILogger<VideoFilter>? logger = null)
         {
-            this.logger = logger ?? NullLogger.Instance;
+            this.logger = (ILogger?)logger ?? NullLogger.Instance;
 
             this.initialInputImageFormat = inputImageFormat ?? throw new ArgumentNullException(nameof(inputImageFormat));
             this.currentInputImageFormat = inputImageFormat;
