@@ -8,5 +8,6 @@ namespace VideoModuleContract
         General,
         DuplicateOutputUnsupported,
         MicrophoneAccessDenied,
+        SourceNotFound,
     }
 }

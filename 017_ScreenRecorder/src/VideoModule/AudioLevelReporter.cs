@@ -19,15 +19,15 @@ internal sealed class AudioLevelReporter : IAudioFrameObserver
     /// <summary>
     /// Initializes a new instance of the <see cref="AudioLevelReporter"/> class.
     /// </summary>
-    /// <param name="dataFlow">Capture direction this reporter is attached to—must be <see cref="AudioDataFlow.Output"/> or <see cref="AudioDataFlow.Input"/>.</param>
+    /// <param name="dataFlow">Capture direction this reporter is attached to—must be <see cref="AudioDataFlow.Render"/> or <see cref="AudioDataFlow.Capture"/>.</param>
     /// <param name="eventProducer">Destination for levels events; typically <see cref="MessageChannel"/> outbound channel.</param>
     public AudioLevelReporter(
         AudioDataFlow dataFlow,
         IEventProducer eventProducer)
     {
         if (!dataFlow.In(
-            AudioDataFlow.Output,
-            AudioDataFlow.Input))
+            AudioDataFlow.Render,
+            AudioDataFlow.Capture))
         {
             throw new ArgumentException($"Invalid value: {dataFlow}", nameof(dataFlow));
         }

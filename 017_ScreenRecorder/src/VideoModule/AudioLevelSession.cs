@@ -36,15 +36,15 @@ internal sealed class AudioLevelSession : BaseDisposable
         {
             // Both capturers share one stopwatch, so their timing uses the same clock.
             outputAudioCapturer = new AudioCapturer(
-                dataFlow: AudioDataFlow.Output,
+                dataFlow: AudioDataFlow.Render,
                 stopwatch,
-                observer: new AudioLevelReporter(AudioDataFlow.Output, eventProducer),
+                observer: new AudioLevelReporter(AudioDataFlow.Render, eventProducer),
                 loggerFactory);
 
             inputAudioCapturer = new AudioCapturer(
-                dataFlow: AudioDataFlow.Input,
+                dataFlow: AudioDataFlow.Capture,
                 stopwatch,
-                observer: new AudioLevelReporter(AudioDataFlow.Input, eventProducer),
+                observer: new AudioLevelReporter(AudioDataFlow.Capture, eventProducer),
                 loggerFactory);
 
             // Handlers are attached before SetDevice so a failure while opening a device is still
@@ -70,8 +70,8 @@ internal sealed class AudioLevelSession : BaseDisposable
     /// <param name="isMuted">Whether the device is muted.</param>
     public void SetDevice(AudioDataFlow dataFlow, string deviceId, bool isMuted)
     {
-        // Any value other than Output selects the input capturer.
-        AudioCapturer audioCapturer = dataFlow == AudioDataFlow.Output ? outputAudioCapturer : inputAudioCapturer;
+        // Any value other than Render selects the input capturer.
+        AudioCapturer audioCapturer = dataFlow == AudioDataFlow.Render ? outputAudioCapturer : inputAudioCapturer;
         audioCapturer.SetDevice(deviceId, isMuted);
     }
 

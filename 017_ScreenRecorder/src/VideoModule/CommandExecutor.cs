@@ -64,51 +64,51 @@ namespace VideoModule
                 {
                     switch (command.Kind)
                     {
-                        case VideoModuleCommand.Start:
+                        case VideoModuleCommand.start:
                             await ProcessStartCommandAsync((StartCommand)command);
                             break;
 
-                        case VideoModuleCommand.Stop:
+                        case VideoModuleCommand.stop:
                             await ProcessStopCommandAsync();
                             break;
 
-                        case VideoModuleCommand.Cancel:
+                        case VideoModuleCommand.cancel:
                             await ProcessCancelCommandAsync();
                             break;
 
-                        case VideoModuleCommand.TogglePause:
+                        case VideoModuleCommand.togglePause:
                             await ProcessTogglePauseCommandAsync();
                             break;
 
-                        case VideoModuleCommand.SetAudioDevice:
+                        case VideoModuleCommand.setAudioDevice:
                             await ProcessSetAudioDeviceCommandAsync((SetAudioDeviceCommand)command);
                             break;
 
-                        case VideoModuleCommand.AudioLevelStart:
+                        case VideoModuleCommand.audioLevelStart:
                             await ProcessAudioLevelStartCommandAsync((AudioLevelStartCommand)command);
                             break;
 
-                        case VideoModuleCommand.AudioLevelStop:
+                        case VideoModuleCommand.audioLevelStop:
                             await ProcessAudioLevelStopCommandAsync();
                             break;
 
-                        case VideoModuleCommand.Screenshot:
+                        case VideoModuleCommand.screenshot:
                             await ProcessScreenshotCommandAsync((ScreenshotCommand)command);
                             break;
 
-                        case VideoModuleCommand.CaptureStart:
+                        case VideoModuleCommand.captureStart:
                             await ProcessCaptureStartCommandAsync((CaptureStartCommand)command);
                             break;
 
-                        case VideoModuleCommand.CaptureStop:
+                        case VideoModuleCommand.captureStop:
                             await ProcessCaptureStopCommandAsync();
                             break;
 
-                        case VideoModuleCommand.CaptureGetFrame:
+                        case VideoModuleCommand.captureGetFrame:
                             await ProcessCaptureGetFrameCommandAsync((CaptureGetFrameCommand)command);
                             break;
 
-                        case VideoModuleCommand.Terminate:
+                        case VideoModuleCommand.terminate:
                             await ProcessTerminateCommandAsync();
                             break;
 
@@ -186,7 +186,7 @@ namespace VideoModule
 
             // This response send not meaning that stopping was succeeded
             // ReSharper disable once MethodHasAsyncOverloadWithCancellation
-            await messageChannel.Responses.WriteAsync(new Response(VideoModuleCommand.Stop));
+            await messageChannel.Responses.WriteAsync(new Response(VideoModuleCommand.stop));
         }
 
         private async ValueTask ProcessCancelCommandAsync()
@@ -205,7 +205,7 @@ namespace VideoModule
 
             // This response send not meaning that stopping was succeeded
             // ReSharper disable once MethodHasAsyncOverloadWithCancellation
-            await messageChannel.Responses.WriteAsync(new Response(VideoModuleCommand.Cancel));
+            await messageChannel.Responses.WriteAsync(new Response(VideoModuleCommand.cancel));
         }
 
         private ValueTask ProcessTogglePauseCommandAsync()
@@ -245,7 +245,7 @@ namespace VideoModule
                 }
 
                 // ReSharper disable once MethodHasAsyncOverloadWithCancellation
-                return messageChannel.Responses.WriteAsync(new Response(VideoModuleCommand.SetAudioDevice));
+                return messageChannel.Responses.WriteAsync(new Response(VideoModuleCommand.setAudioDevice));
             }
         }
 
@@ -266,7 +266,7 @@ namespace VideoModule
                     command.OutputDeviceId, command.IsOutputMuted, messageChannel, loggerFactory);
 
                 // ReSharper disable once MethodHasAsyncOverloadWithCancellation
-                return messageChannel.Responses.WriteAsync(new Response(VideoModuleCommand.AudioLevelStart));
+                return messageChannel.Responses.WriteAsync(new Response(VideoModuleCommand.audioLevelStart));
             }
         }
 
@@ -280,7 +280,7 @@ namespace VideoModule
                 audioLevelSession = null;
 
                 // ReSharper disable once MethodHasAsyncOverloadWithCancellation
-                return messageChannel.Responses.WriteAsync(new Response(VideoModuleCommand.AudioLevelStop));
+                return messageChannel.Responses.WriteAsync(new Response(VideoModuleCommand.audioLevelStop));
             }
         }
 
@@ -291,22 +291,22 @@ namespace VideoModule
                 // Raw Stopwatch ticks, used to log how long the capture took.
                 var timestamp = Stopwatch.GetTimestamp();
 
-                var image = new SharedMemoryRawImage(new ImageFormat(command.CaptureArea.Size, PixelFormat.Bgra32),
+                var image = new SharedMemoryRawImage(new ImageFormat(command.CaptureArea.Size, PixelFormat.BGRA),
                     command.SharedMemoryName);
                 try
                 {
                     switch (command.ScreenCaptureApi)
                     {
-                        case ScreenCaptureApi.Gdi:
+                        case ScreenCaptureApi.GDI:
                             var gdiCapturer = new ScreenCapturerGdi(command.CaptureArea, command.ShowMousePointer, loggerFactory);
                             gdiCapturer.TakeScreenshot(image);
                             break;
 
-                        case ScreenCaptureApi.Dda:
+                        case ScreenCaptureApi.DDA:
                             // A mouse pointer object is created only when the pointer should
                             // appear, and the capturer receives null otherwise.
                             using (var mousePointer = command.ShowMousePointer
-                                       ? new MousePointer(command.MonitorName, true, false, false, command.CaptureArea.Location,
+                                       ? new ScreenCaptureDda.MousePointer(command.MonitorName, true, false, false, command.CaptureArea.Location,
                                            null, loggerFactory)
                                        : null)
                             using (var ddaCapturer = new ScreenCapturerDda(command.MonitorName, command.CaptureArea, mousePointer,
@@ -324,7 +324,7 @@ namespace VideoModule
 
                             break;
 
-                        case ScreenCaptureApi.Wgc:
+                        case ScreenCaptureApi.WGC:
                             using (var wgcCapturer = new ScreenCapturerWgc(command.MonitorName, command.CaptureArea, command.ShowMousePointer, loggerFactory.CreateLogger<ScreenCapturerWgc>()))
                             {
                                 bool result = wgcCapturer.GetFrame(image, TimeSpan.FromMilliseconds(500.0));
@@ -369,11 +369,11 @@ namespace VideoModule
 
                 switch (command.ScreenCaptureApi)
                 {
-                    case ScreenCaptureApi.Dda:
+                    case ScreenCaptureApi.DDA:
                         screenCapturer = new ScreenCapturerDda(command.MonitorName, command.CaptureArea, null, loggerFactory.CreateLogger<ScreenCapturerDda>());
                         break;
 
-                    case ScreenCaptureApi.Wgc:
+                    case ScreenCaptureApi.WGC:
                         screenCapturer = new ScreenCapturerWgc(command.MonitorName, command.CaptureArea, false, loggerFactory.CreateLogger<ScreenCapturerWgc>());
                         break;
 
@@ -387,7 +387,7 @@ namespace VideoModule
                 captureStartCommand = command;
 
                 // ReSharper disable once MethodHasAsyncOverloadWithCancellation
-                return messageChannel.Responses.WriteAsync(new Response(VideoModuleCommand.CaptureStart));
+                return messageChannel.Responses.WriteAsync(new Response(VideoModuleCommand.captureStart));
             }
         }
 
@@ -405,7 +405,7 @@ namespace VideoModule
                 captureStartCommand = null;
 
                 // ReSharper disable once MethodHasAsyncOverloadWithCancellation
-                return messageChannel.Responses.WriteAsync(new Response(VideoModuleCommand.CaptureStop));
+                return messageChannel.Responses.WriteAsync(new Response(VideoModuleCommand.captureStop));
             }
         }
 
@@ -419,7 +419,7 @@ namespace VideoModule
                 }
 
                 bool result;
-                var image = new SharedMemoryRawImage(new ImageFormat(captureStartCommand!.CaptureArea.Size, PixelFormat.Bgra32),
+                var image = new SharedMemoryRawImage(new ImageFormat(captureStartCommand!.CaptureArea.Size, PixelFormat.BGRA),
                     command.SharedMemoryName);
                 try
                 {
@@ -445,7 +445,7 @@ namespace VideoModule
                 EnsureValidPipelineState(PipelineState.Stopped);
 
                 // ReSharper disable once MethodHasAsyncOverloadWithCancellation
-                return messageChannel.Responses.WriteAsync(new Response(VideoModuleCommand.Terminate));
+                return messageChannel.Responses.WriteAsync(new Response(VideoModuleCommand.terminate));
             }
         }
 
@@ -526,6 +526,6 @@ namespace VideoModule
             pipelineCts = null;
         }
 
-        private static bool CanLogCommand(VideoModuleCommand commandKind) => commandKind != VideoModuleCommand.CaptureGetFrame;
+        private static bool CanLogCommand(VideoModuleCommand commandKind) => commandKind != VideoModuleCommand.captureGetFrame;
     }
 }

@@ -40,7 +40,7 @@ internal class NamedPipeClient
         CommandFactory commandFactory,
         ILogger<NamedPipeClient>? logger = null)
     {
-        this.logger = logger ?? NullLogger.Instance;
+        this.logger = (ILogger?)logger ?? NullLogger.Instance;
 
         this.messageChannel = messageChannel ?? throw new ArgumentNullException(nameof(messageChannel));
         this.commandFactory = commandFactory ?? throw new ArgumentNullException(nameof(commandFactory));
@@ -174,11 +174,11 @@ internal class NamedPipeClient
                 }
             }
 
-            // A successful Stop ends the run only after its response has been sent; a failed Stop
-            // keeps the connection open.
-            if (outgoing is Response stopResponse &&
-                stopResponse.Kind == VideoModuleCommand.Stop &&
-                stopResponse.Exception == null)
+            // A successful terminate ends the run only after its response has been sent; a failed
+            // terminate keeps the connection open.
+            if (outgoing is Response terminateResponse &&
+                terminateResponse.Kind == VideoModuleCommand.terminate &&
+                terminateResponse.Exception == null)
             {
                 throw new OperationCanceledException();
             }

@@ -78,7 +78,7 @@ namespace VideoModule
             {
                 var stopwatch = new StoppableStopwatch();
 
-                if (configuration.ScreenCaptureApi == ScreenCaptureApi.ScreenCaptureDda)
+                if (configuration.ScreenCaptureApi == ScreenCaptureApi.DDA)
                 {
                     if (configuration.ShowMousePointer || configuration.HighlightMousePointer || configuration.HighlightMouseClicks)
                     {
@@ -100,7 +100,7 @@ namespace VideoModule
                         stopwatch,
                         loggerFactory.CreateLogger<VideoCapturerDda>());
                 }
-                else if (configuration.ScreenCaptureApi == ScreenCaptureApi.ScreenCaptureWgc)
+                else if (configuration.ScreenCaptureApi == ScreenCaptureApi.WGC)
                 {
                     // With highlighting active, the capture API's own pointer is turned off so the
                     // mouse pipeline can draw highlights. The pointer is drawn by
@@ -148,12 +148,12 @@ namespace VideoModule
 
                 videoFilter = new VideoFilter(
                     videoCapturer.ImageFormat,
-                    new ImageFormat(configuration.OutputVideoResolution, PixelFormat.YUV420),
+                    new ImageFormat(configuration.OutputVideoResolution, PixelFormat.YUV420P),
                     configuration.VideoScaleAlgorithm,
                     loggerFactory.CreateLogger<VideoFilter>());
 
                 videoEncoder = new VideoEncoder(
-                    new ImageFormat(configuration.OutputVideoResolution, PixelFormat.YUV420),
+                    new ImageFormat(configuration.OutputVideoResolution, PixelFormat.YUV420P),
                     configuration.VideoFrameRate,
                     loggerFactory.CreateLogger<VideoEncoder>());
 
@@ -193,7 +193,7 @@ namespace VideoModule
 
                     // The file uses 48 kHz stereo planar float; the filter converts both sources
                     // to this and emits frames of the encoder's InputFrameSize.
-                    audioFormat = new AudioFormat(48000, 2, SampleFormat.Fltp);
+                    audioFormat = new AudioFormat(48000, 2, SampleFormat.FloatP);
                     logger.LogInformation("File audio format: {audioFormat}", audioFormat);
 
                     audioEncoder = new AudioEncoder(audioFormat, loggerFactory.CreateLogger<AudioEncoder>());
@@ -288,8 +288,8 @@ namespace VideoModule
                         {
                             var audioCaptureBlock = TransformBlock.Create(
                                 outputAudioCapturer.Frames,
-                                (frame) => TaggedItem.Create(frame, AudioSourceType.Output),
-                                (ex) => new[] { TaggedItem.Create<AudioFrame, AudioSourceType>(null!, AudioSourceType.Output) });
+                                (frame) => TaggedItem.Create(frame, AudioSourceType.System),
+                                (ex) => new[] { TaggedItem.Create<AudioFrame, AudioSourceType>(null!, AudioSourceType.System) });
                             tasks.Add(audioCaptureBlock.RunAsync());
 
                             audioCaptureBlocks.Add(audioCaptureBlock.Reader);
@@ -299,8 +299,8 @@ namespace VideoModule
                         {
                             var audioCaptureBlock = TransformBlock.Create(
                                 inputAudioCapturer.Frames,
-                                (frame) => TaggedItem.Create(frame, AudioSourceType.Input),
-                                (ex) => new[] { TaggedItem.Create<AudioFrame, AudioSourceType>(null!, AudioSourceType.Input) });
+                                (frame) => TaggedItem.Create(frame, AudioSourceType.Microphone),
+                                (ex) => new[] { TaggedItem.Create<AudioFrame, AudioSourceType>(null!, AudioSourceType.Microphone) });
                             tasks.Add(audioCaptureBlock.RunAsync());
 
                             audioCaptureBlocks.Add(audioCaptureBlock.Reader);

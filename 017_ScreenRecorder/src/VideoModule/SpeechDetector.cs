@@ -86,9 +86,9 @@ namespace VideoModule
 
         public SpeechDetector(AudioDataFlow dataFlow, IEventProducer eventProducer, ILogger<SpeechDetector>? logger = null)
         {
-            // Only a single direction, Input or Output, is accepted, because it is sent with every
+            // Only a single direction, Capture or Render, is accepted, because it is sent with every
             // SpeechActivityEvent.
-            if (!dataFlow.In(AudioDataFlow.Input, AudioDataFlow.Output))
+            if (!dataFlow.In(AudioDataFlow.Capture, AudioDataFlow.Render))
                 throw new ArgumentException($"Invalid value: {dataFlow}", nameof(dataFlow));
 
             this.dataFlow = dataFlow;
@@ -115,7 +115,7 @@ namespace VideoModule
             // The timestamp counts samples since the last converter rebuild, in units of the input
             // sample rate.
             var inputFrame = new AudioFrame(format, inputBuffer.AsMemory().Slice(0, data.Length),
-                timestamp: new FrameTimestamp(numerator: inputSamples, denominator: format.SampleRate));
+                timestamp: new FrameTimestamp(inputSamples, format.SampleRate));
             inputSamples += inputFrame.Samples;
 
             // The converter may produce several frames at once

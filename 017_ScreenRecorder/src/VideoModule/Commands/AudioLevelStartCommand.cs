@@ -20,7 +20,7 @@ namespace VideoModule.Commands
         /// Expects exactly four values. An empty device ID is stored as null.
         /// </summary>
         public AudioLevelStartCommand(IReadOnlyCollection<string> args)
-            : base(VideoModuleCommand.AudioLevelStart)
+            : base(VideoModuleCommand.audioLevelStart)
         {
             var reader = new VideoModuleProtocolReader(args, 4);
             var inputDeviceId = reader.ReadString();

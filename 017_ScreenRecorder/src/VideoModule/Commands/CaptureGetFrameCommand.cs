@@ -13,7 +13,7 @@ namespace VideoModule.Commands
 
         public TimeSpan Timeout { get; }
 
-        public CaptureGetFrameCommand(IReadOnlyCollection<string> args) : base(VideoModuleCommand.CaptureGetFrame)
+        public CaptureGetFrameCommand(IReadOnlyCollection<string> args) : base(VideoModuleCommand.captureGetFrame)
         {
             var reader = new VideoModuleProtocolReader(args, 2);
             SharedMemoryName = reader.ReadNonEmptyString(nameof(SharedMemoryName));

@@ -15,7 +15,7 @@ namespace VideoModule.Commands
 
         public System.Drawing.Rectangle CaptureArea { get; }
 
-        public CaptureStartCommand(IReadOnlyCollection<string> args) : base(VideoModuleCommand.CaptureStart)
+        public CaptureStartCommand(IReadOnlyCollection<string> args) : base(VideoModuleCommand.captureStart)
         {
             var reader = new VideoModuleProtocolReader(args, 3);
             ScreenCaptureApi = reader.ReadEnum<ScreenCaptureApi>();

@@ -25,32 +25,32 @@ namespace VideoModule.Commands
                     return new StartCommand(commandArgs);
                 case "stop":
                     VideoModuleProtocolReader.EnsureNoValues(commandArgs);
-                    return new Command(VideoModuleCommand.Stop);
+                    return new Command(VideoModuleCommand.stop);
                 case "cancel":
                     VideoModuleProtocolReader.EnsureNoValues(commandArgs);
-                    return new Command(VideoModuleCommand.Cancel);
+                    return new Command(VideoModuleCommand.cancel);
                 case "togglePause":
                     VideoModuleProtocolReader.EnsureNoValues(commandArgs);
-                    return new Command(VideoModuleCommand.TogglePause);
+                    return new Command(VideoModuleCommand.togglePause);
                 case "setAudioDevice":
                     return new SetAudioDeviceCommand(commandArgs);
                 case "audioLevelStart":
                     return new AudioLevelStartCommand(commandArgs);
                 case "audioLevelStop":
                     VideoModuleProtocolReader.EnsureNoValues(commandArgs);
-                    return new Command(VideoModuleCommand.AudioLevelStop);
+                    return new Command(VideoModuleCommand.audioLevelStop);
                 case "screenshot":
                     return new ScreenshotCommand(commandArgs);
                 case "captureStart":
                     return new CaptureStartCommand(commandArgs);
                 case "captureStop":
                     VideoModuleProtocolReader.EnsureNoValues(commandArgs);
-                    return new Command(VideoModuleCommand.CaptureStop);
+                    return new Command(VideoModuleCommand.captureStop);
                 case "captureGetFrame":
                     return new CaptureGetFrameCommand(commandArgs);
                 case "terminate":
                     VideoModuleProtocolReader.EnsureNoValues(commandArgs);
-                    return new Command(VideoModuleCommand.Terminate);
+                    return new Command(VideoModuleCommand.terminate);
                 default:
                     throw new FormatException("Unknown command.");
             }

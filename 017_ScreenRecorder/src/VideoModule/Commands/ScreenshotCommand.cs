@@ -18,7 +18,7 @@ namespace VideoModule.Commands
 
         public bool ShowMousePointer { get; }
 
-        public ScreenshotCommand(IReadOnlyCollection<string> args) : base(VideoModuleCommand.Screenshot)
+        public ScreenshotCommand(IReadOnlyCollection<string> args) : base(VideoModuleCommand.screenshot)
         {
             var reader = new VideoModuleProtocolReader(args, 5);
             ScreenCaptureApi = reader.ReadEnum<ScreenCaptureApi>();

@@ -16,12 +16,12 @@ namespace VideoModule.Commands
         public bool IsMuted { get; }
 
         /// <summary>
-        /// The flow must be Input or Output. An empty device ID is stored as null.
+        /// The flow must be Capture or Render. An empty device ID is stored as null.
         /// </summary>
-        public SetAudioDeviceCommand(IReadOnlyCollection<string> args) : base(VideoModuleCommand.SetAudioDevice)
+        public SetAudioDeviceCommand(IReadOnlyCollection<string> args) : base(VideoModuleCommand.setAudioDevice)
         {
             var reader = new VideoModuleProtocolReader(args, 3);
-            DataFlow = reader.ReadEnum<AudioDataFlow>(AudioDataFlow.Input, AudioDataFlow.Output);
+            DataFlow = reader.ReadEnum<AudioDataFlow>(AudioDataFlow.Capture, AudioDataFlow.Render);
             var deviceId = reader.ReadString();
             DeviceId = deviceId == "" ? null : deviceId;
             IsMuted = reader.ReadFlag(nameof(IsMuted));

@@ -77,7 +77,7 @@ namespace VideoModule.Commands
         /// Expects exactly 14 values, read in the order of the wire protocol. Changing that order
         /// breaks the host.
         /// </summary>
-        public StartCommand(IReadOnlyCollection<string> args) : base(VideoModuleCommand.Start)
+        public StartCommand(IReadOnlyCollection<string> args) : base(VideoModuleCommand.start)
         {
             var reader = new VideoModuleProtocolReader(args, 14);
             ScreenCaptureApi = reader.ReadEnum<ScreenCaptureApi>();

@@ -18,7 +18,7 @@ namespace VideoModule.OutgoingMessages
 
             var exception = ex as ErrorCodeException;
 
-            return exception == null ? ErrorCode.None : exception.ErrorCode;
+            return exception == null ? ErrorCode.General : exception.ErrorCode;
         }
 
         protected static string GetExceptionMessage(Exception ex)

@@ -17,12 +17,12 @@ namespace VideoModule.OutgoingMessages.Events
         public Exception Exception { get; }
 
         /// <summary>
-        /// Only Input or Output is accepted; a null device ID or exception throws.
+        /// Only Capture or Render is accepted; a null device ID or exception throws.
         /// </summary>
         public AudioDeviceFailedEvent(AudioDataFlow dataFlow, string deviceId, Exception exception)
-            : base(VideoModuleEvent.AudioDeviceFailed)
+            : base(VideoModuleEvent.audioDeviceFailed)
         {
-            if (!dataFlow.In(AudioDataFlow.Input, AudioDataFlow.Output))
+            if (!dataFlow.In(AudioDataFlow.Capture, AudioDataFlow.Render))
                 throw new ArgumentException($"Invalid value: {dataFlow}", nameof(dataFlow));
 
             DataFlow = dataFlow;

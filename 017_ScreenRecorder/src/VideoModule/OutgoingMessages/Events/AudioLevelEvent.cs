@@ -18,9 +18,9 @@ namespace VideoModule.OutgoingMessages.Events
         /// Level is sent as given, with no range check.
         /// </summary>
         public AudioLevelEvent(AudioDataFlow dataFlow, float level)
-            : base(VideoModuleEvent.AudioLevel)
+            : base(VideoModuleEvent.audioLevel)
         {
-            if (!dataFlow.In(AudioDataFlow.Input, AudioDataFlow.Output))
+            if (!dataFlow.In(AudioDataFlow.Capture, AudioDataFlow.Render))
                 throw new ArgumentException($"Invalid value: {dataFlow}", nameof(dataFlow));
 
             DataFlow = dataFlow;

@@ -13,7 +13,7 @@ namespace VideoModule.OutgoingMessages.Events
         public TimeSpan MaxDuration { get; }
 
         public RecordingProgressEvent(TimeSpan duration, TimeSpan maxDuration)
-            : base(VideoModuleEvent.Progress)
+            : base(VideoModuleEvent.recordingProgress)
         {
             // Negative durations are rejected; zero is allowed.
             if (duration < TimeSpan.Zero) throw new ArgumentOutOfRangeException(nameof(duration));

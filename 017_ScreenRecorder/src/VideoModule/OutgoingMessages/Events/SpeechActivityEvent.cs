@@ -15,9 +15,9 @@ namespace VideoModule.OutgoingMessages.Events
         public bool IsActive { get; }
 
         public SpeechActivityEvent(AudioDataFlow dataFlow, bool isActive)
-            : base(VideoModuleEvent.SpeechActivity)
+            : base(VideoModuleEvent.speechActivity)
         {
-            if (!dataFlow.In(AudioDataFlow.Input, AudioDataFlow.Output))
+            if (!dataFlow.In(AudioDataFlow.Capture, AudioDataFlow.Render))
                 throw new ArgumentException($"Invalid value: {dataFlow}", nameof(dataFlow));
 
             DataFlow = dataFlow;

@@ -13,10 +13,10 @@ namespace VideoModule.OutgoingMessages.Responses
 
         public override string SuccessfulStatus => Ready ? "ready" : "timeout";
 
-        public CaptureGetFrameResponse(bool ready) : base(VideoModuleCommand.CaptureGetFrame)
+        public CaptureGetFrameResponse(bool ready) : base(VideoModuleCommand.captureGetFrame)
             => Ready = ready;
 
-        public CaptureGetFrameResponse(Exception exception) : base(VideoModuleCommand.CaptureGetFrame, exception)
+        public CaptureGetFrameResponse(Exception exception) : base(VideoModuleCommand.captureGetFrame, exception)
         {
             if (exception == null) throw new ArgumentNullException(nameof(exception));
         }

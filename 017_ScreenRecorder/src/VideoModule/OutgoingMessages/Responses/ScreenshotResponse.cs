@@ -14,6 +14,6 @@ namespace VideoModule.OutgoingMessages.Responses
         public override string SuccessfulStatus => "ready";
 
         public ScreenshotResponse(Exception? exception = null) 
-            : base(VideoModuleCommand.Screenshot, exception) { }
+            : base(VideoModuleCommand.screenshot, exception) { }
     }
 }

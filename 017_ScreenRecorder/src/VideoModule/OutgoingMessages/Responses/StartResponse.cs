@@ -11,6 +11,6 @@ namespace VideoModule.OutgoingMessages.Responses
         /// Without an exception, the status reports whether the start was canceled.
         /// </summary>
         public StartResponse(bool canceled, Exception? exception = null)
-            : base(VideoModuleCommand.Start, exception) => SuccessfulStatus = canceled ? "canceled" : "ready";
+            : base(VideoModuleCommand.start, exception) => SuccessfulStatus = canceled ? "canceled" : "ready";
     }
 }

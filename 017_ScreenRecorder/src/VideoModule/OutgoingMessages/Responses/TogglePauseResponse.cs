@@ -7,9 +7,9 @@ namespace VideoModule.OutgoingMessages.Responses
     {
         public bool Paused { get; }
 
-        public TogglePauseResponse(bool paused) : base(VideoModuleCommand.TogglePause) => Paused = paused;
+        public TogglePauseResponse(bool paused) : base(VideoModuleCommand.togglePause) => Paused = paused;
 
-        public TogglePauseResponse(Exception exception) : base(VideoModuleCommand.TogglePause, exception)
+        public TogglePauseResponse(Exception exception) : base(VideoModuleCommand.togglePause, exception)
         {
             if (exception == null) throw new ArgumentNullException(nameof(exception));
         }
