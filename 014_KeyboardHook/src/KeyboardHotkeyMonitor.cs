@@ -113,7 +113,7 @@ namespace KeyboardHook
         /// <param name="logger">the logger for logging, or null to disable logging</param>
         public KeyboardHotkeyMonitor(ILogger<KeyboardHotkeyMonitor> logger)
         {
-            this.logger = logger ?? NullLogger.Instance;
+            this.logger = (ILogger?)logger ?? NullLogger.Instance;
             hookProc = LowLevelKeyboardProc;
             // Both invokers get the same arguments: 30 and a zero TimeSpan.
             hotkeyPressedEventInvoker = new AsyncEventInvoker<KeyboardHotkeyPressedEventArgs>(this.logger, nameof(HotkeyPressed), 30, default(TimeSpan));

@@ -59,7 +59,7 @@ public class MouseClickHighlighter : SafeDisposable, IMouseOverlay
 			if (!this.activeHighlights.IsEmpty)
 			{
 				using var imageMemoryHandle = image.Data[0].Pin();
-				using var bitmap = new Bitmap(image.Format.Width, image.Format.Height, image.Stride[0], PixelFormat.Format32bppRgb, (nint)imageMemoryHandle.Pointer);
+				using var bitmap = new Bitmap(image.Format.Width, image.Format.Height, image.Stride[0], System.Drawing.Imaging.PixelFormat.Format32bppRgb, (nint)imageMemoryHandle.Pointer);
 				using var graphics = Graphics.FromImage(bitmap);
 				graphics.SmoothingMode = SmoothingMode.HighQuality;
 
@@ -94,7 +94,7 @@ public class MouseClickHighlighter : SafeDisposable, IMouseOverlay
 			if (!this.imagePosition.HasValue)
 				return;
 
-			if ((e.ButtonState == MouseButtonState.Down) && this.stopwatch.IsStarted)
+			if ((e.ButtonState == MouseButtonState.Pressed) && this.stopwatch.IsStarted)
 			{
 				var position = e.Position;
 				position.Offset(-this.imagePosition.Value.X, -this.imagePosition.Value.Y);

@@ -26,6 +26,8 @@ public class MousePointerInfo : BaseDisposable
 
 	public Size OriginalSize { get; private set; }
 
+	public Point Hotspot { get; private set; }
+
 	public int ScaledSize { get; }
 
 	public double ScaleFactor { get; }
@@ -91,6 +93,7 @@ public class MousePointerInfo : BaseDisposable
 			}
 
 			this.ResId = iconInfo.wResID;
+			this.Hotspot = new Point((int)iconInfo.xHotspot, (int)iconInfo.yHotspot);
 
 			var isMonochrome = iconInfo.hbmColor.IsNull;
 

@@ -370,7 +370,7 @@ public partial class HotkeyBox : UserControl {
         if (mods.HasFlag(KeyModifiers.Control)) result |= ModifierKeys.Control;
         if (mods.HasFlag(KeyModifiers.Alt)) result |= ModifierKeys.Alt;
         if (mods.HasFlag(KeyModifiers.Shift)) result |= ModifierKeys.Shift;
-        if (mods.HasFlag(KeyModifiers.Win)) result |= ModifierKeys.Windows;
+        if (mods.HasFlag(KeyModifiers.Windows)) result |= ModifierKeys.Windows;
         return result;
     }
 
@@ -379,7 +379,7 @@ public partial class HotkeyBox : UserControl {
         if (mods.HasFlag(ModifierKeys.Control)) result |= KeyModifiers.Control;
         if (mods.HasFlag(ModifierKeys.Alt)) result |= KeyModifiers.Alt;
         if (mods.HasFlag(ModifierKeys.Shift)) result |= KeyModifiers.Shift;
-        if (mods.HasFlag(ModifierKeys.Windows)) result |= KeyModifiers.Win;
+        if (mods.HasFlag(ModifierKeys.Windows)) result |= KeyModifiers.Windows;
         return result;
     }
 

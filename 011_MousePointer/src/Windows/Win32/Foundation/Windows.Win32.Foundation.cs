@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace Windows.Win32.Foundation;
 
-[System.Diagnostics.DebuggerDisplay("{DebuggerDisplay}")]
+[global::System.Diagnostics.DebuggerDisplay("{DebuggerDisplay}")]
 [StructLayout(LayoutKind.Sequential)]
 internal readonly struct PCWSTR : IEquatable<PCWSTR>
 {

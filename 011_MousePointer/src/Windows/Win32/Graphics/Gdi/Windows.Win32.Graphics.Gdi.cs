@@ -2,9 +2,9 @@
 
 namespace Windows.Win32.Graphics.Gdi;
 
-[System.Diagnostics.DebuggerDisplay("{Value}")]
-[System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Windows.CsWin32", "0.3.217+533aa1bddf.RR")]
-internal readonly partial struct HMONITOR : System.IEquatable<HMONITOR>
+[global::System.Diagnostics.DebuggerDisplay("{Value}")]
+[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Windows.CsWin32", "0.3.217+533aa1bddf.RR")]
+internal readonly partial struct HMONITOR : global::System.IEquatable<HMONITOR>
 {
 	/// <summary>
 	/// <para>Gets the value of the current instance</para>
@@ -98,27 +98,27 @@ internal readonly partial struct HMONITOR : System.IEquatable<HMONITOR>
 	/// </summary>
 	/// <param name="value"><para>A <see cref="Windows.Win32.Graphics.Gdi.HMONITOR" /> instance.</para></param>
 	/// <returns><para>The value represented as a <see cref="System.IntPtr" />.</para></returns>
-	public static unsafe implicit operator System.IntPtr(Windows.Win32.Graphics.Gdi.HMONITOR value) => new System.IntPtr(value.Value);
+	public static unsafe implicit operator global::System.IntPtr(Windows.Win32.Graphics.Gdi.HMONITOR value) => new global::System.IntPtr(value.Value);
 
 	/// <summary>
 	/// <para>See the related API method.</para>
 	/// </summary>
 	/// <param name="value"><para>A <see cref="System.IntPtr" /> value.</para></param>
 	/// <returns><para>The value wrapped as a <see cref="Windows.Win32.Graphics.Gdi.HMONITOR" />.</para></returns>
-	public static unsafe explicit operator Windows.Win32.Graphics.Gdi.HMONITOR(System.IntPtr value) => new Windows.Win32.Graphics.Gdi.HMONITOR(value.ToPointer());
+	public static unsafe explicit operator Windows.Win32.Graphics.Gdi.HMONITOR(global::System.IntPtr value) => new Windows.Win32.Graphics.Gdi.HMONITOR(value.ToPointer());
 
 	/// <summary>
 	/// <para>See the related API method.</para>
 	/// </summary>
 	/// <param name="value"><para>A <see cref="System.UIntPtr" /> value.</para></param>
 	/// <returns><para>The value wrapped as a <see cref="Windows.Win32.Graphics.Gdi.HMONITOR" />.</para></returns>
-	public static unsafe explicit operator Windows.Win32.Graphics.Gdi.HMONITOR(System.UIntPtr value) => new Windows.Win32.Graphics.Gdi.HMONITOR(value.ToPointer());
+	public static unsafe explicit operator Windows.Win32.Graphics.Gdi.HMONITOR(global::System.UIntPtr value) => new Windows.Win32.Graphics.Gdi.HMONITOR(value.ToPointer());
 
 }
 
-[System.Diagnostics.DebuggerDisplay("{Value}")]
-[System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Windows.CsWin32", "0.3.217+533aa1bddf.RR")]
-internal readonly partial struct HDC : System.IEquatable<HDC>
+[global::System.Diagnostics.DebuggerDisplay("{Value}")]
+[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Windows.CsWin32", "0.3.217+533aa1bddf.RR")]
+internal readonly partial struct HDC : global::System.IEquatable<HDC>
 {
 	/// <summary>
 	/// <para>Gets the value of the current instance</para>
@@ -212,20 +212,20 @@ internal readonly partial struct HDC : System.IEquatable<HDC>
 	/// </summary>
 	/// <param name="value"><para>A <see cref="Windows.Win32.Graphics.Gdi.HDC" /> instance.</para></param>
 	/// <returns><para>The value represented as a <see cref="System.IntPtr" />.</para></returns>
-	public static unsafe implicit operator System.IntPtr(Windows.Win32.Graphics.Gdi.HDC value) => new System.IntPtr(value.Value);
+	public static unsafe implicit operator global::System.IntPtr(Windows.Win32.Graphics.Gdi.HDC value) => new global::System.IntPtr(value.Value);
 
 	/// <summary>
 	/// <para>See the related API method.</para>
 	/// </summary>
 	/// <param name="value"><para>A <see cref="System.IntPtr" /> value.</para></param>
 	/// <returns><para>The value wrapped as a <see cref="Windows.Win32.Graphics.Gdi.HDC" />.</para></returns>
-	public static unsafe explicit operator Windows.Win32.Graphics.Gdi.HDC(System.IntPtr value) => new Windows.Win32.Graphics.Gdi.HDC(value.ToPointer());
+	public static unsafe explicit operator Windows.Win32.Graphics.Gdi.HDC(global::System.IntPtr value) => new Windows.Win32.Graphics.Gdi.HDC(value.ToPointer());
 
 	/// <summary>
 	/// <para>See the related API method.</para>
 	/// </summary>
 	/// <param name="value"><para>A <see cref="System.UIntPtr" /> value.</para></param>
 	/// <returns><para>The value wrapped as a <see cref="Windows.Win32.Graphics.Gdi.HDC" />.</para></returns>
-	public static unsafe explicit operator Windows.Win32.Graphics.Gdi.HDC(System.UIntPtr value) => new Windows.Win32.Graphics.Gdi.HDC(value.ToPointer());
+	public static unsafe explicit operator Windows.Win32.Graphics.Gdi.HDC(global::System.UIntPtr value) => new Windows.Win32.Graphics.Gdi.HDC(value.ToPointer());
 
 }

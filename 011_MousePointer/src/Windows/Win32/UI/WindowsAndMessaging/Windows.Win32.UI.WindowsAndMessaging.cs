@@ -5,7 +5,7 @@ using Windows.Win32.Foundation;
 
 namespace Windows.Win32.UI.WindowsAndMessaging;
 
-[System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage] // Struct with no behavior
+[global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage] // Struct with no behavior
 [StructLayout(LayoutKind.Sequential)]
 internal partial struct ICONINFOEXW
 {
@@ -20,9 +20,9 @@ internal partial struct ICONINFOEXW
 	public unsafe fixed char szResName[260 /*MAX_PATH*/];
 }
 
-[System.Diagnostics.DebuggerDisplay("{Value}")]
-[System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Windows.CsWin32", "0.3.217+533aa1bddf.RR")]
-internal readonly partial struct HCURSOR : System.IEquatable<HCURSOR>
+[global::System.Diagnostics.DebuggerDisplay("{Value}")]
+[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Windows.CsWin32", "0.3.217+533aa1bddf.RR")]
+internal readonly partial struct HCURSOR : global::System.IEquatable<HCURSOR>
 {
 	/// <summary>
 	/// <para>Gets the value of the current instance</para>
@@ -116,19 +116,19 @@ internal readonly partial struct HCURSOR : System.IEquatable<HCURSOR>
 	/// </summary>
 	/// <param name="value"><para>A <see cref="Windows.Win32.UI.WindowsAndMessaging.HCURSOR" /> instance.</para></param>
 	/// <returns><para>The value represented as a <see cref="System.IntPtr" />.</para></returns>
-	public static unsafe implicit operator System.IntPtr(Windows.Win32.UI.WindowsAndMessaging.HCURSOR value) => new System.IntPtr(value.Value);
+	public static unsafe implicit operator global::System.IntPtr(Windows.Win32.UI.WindowsAndMessaging.HCURSOR value) => new global::System.IntPtr(value.Value);
 
 	/// <summary>
 	/// <para>See the related API method.</para>
 	/// </summary>
 	/// <param name="value"><para>A <see cref="System.IntPtr" /> value.</para></param>
 	/// <returns><para>The value wrapped as a <see cref="Windows.Win32.UI.WindowsAndMessaging.HCURSOR" />.</para></returns>
-	public static unsafe explicit operator Windows.Win32.UI.WindowsAndMessaging.HCURSOR(System.IntPtr value) => new Windows.Win32.UI.WindowsAndMessaging.HCURSOR(value.ToPointer());
+	public static unsafe explicit operator Windows.Win32.UI.WindowsAndMessaging.HCURSOR(global::System.IntPtr value) => new Windows.Win32.UI.WindowsAndMessaging.HCURSOR(value.ToPointer());
 
 	/// <summary>
 	/// <para>See the related API method.</para>
 	/// </summary>
 	/// <param name="value"><para>A <see cref="System.UIntPtr" /> value.</para></param>
 	/// <returns><para>The value wrapped as a <see cref="Windows.Win32.UI.WindowsAndMessaging.HCURSOR" />.</para></returns>
-	public static unsafe explicit operator Windows.Win32.UI.WindowsAndMessaging.HCURSOR(System.UIntPtr value) => new Windows.Win32.UI.WindowsAndMessaging.HCURSOR(value.ToPointer());
+	public static unsafe explicit operator Windows.Win32.UI.WindowsAndMessaging.HCURSOR(global::System.UIntPtr value) => new Windows.Win32.UI.WindowsAndMessaging.HCURSOR(value.ToPointer());
 }
