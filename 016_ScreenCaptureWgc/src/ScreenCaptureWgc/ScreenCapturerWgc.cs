@@ -84,7 +84,7 @@ namespace ScreenCaptureWgc
 				throw new ArgumentException("Image size does not match capture area size.", nameof(image));
 			}
 
-			if (image.Format.PixelFormat != PixelFormat.BGRA32)
+			if (image.Format.PixelFormat != PixelFormat.BGRA)
 			{
 				throw new ArgumentException($"Unsupported pixel format: {image.Format.PixelFormat}.", nameof(image));
 			}
@@ -266,7 +266,7 @@ namespace ScreenCaptureWgc
 
 		/// <summary>
 		/// Copies row by row because the texture's RowPitch and the image stride can differ. Only
-		/// Width*4 bytes per row are meaningful, as BGRA32 uses 4 bytes per pixel.
+		/// Width*4 bytes per row are meaningful, as BGRA uses 4 bytes per pixel.
 		/// </summary>
 		private unsafe void CopyStagingTextureToImage(RawImage image)
 		{
@@ -280,12 +280,12 @@ namespace ScreenCaptureWgc
 
 				// Copy the staging texture to the RawImage buffer.
 				RawImage.CopyRegion(
-					src: (byte*)map.pData,
+					srcData: (byte*)map.pData,
 					srcStride: (int)map.RowPitch,
-					dst: (byte*)dstBufferHandle.Pointer,
+					dstData: (byte*)dstBufferHandle.Pointer,
 					dstStride: image.Stride[0],
-					bytesInWidth: this.captureArea.Width * sizeof(uint),
-					height: this.captureArea.Height);
+					rowSize: this.captureArea.Width * sizeof(uint),
+					rowCount: this.captureArea.Height);
 			}
 			finally
 			{

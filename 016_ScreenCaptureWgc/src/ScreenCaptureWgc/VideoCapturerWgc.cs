@@ -110,7 +110,7 @@ public class VideoCapturerWgc : BaseCapturerWgc, IVideoCapturer
 
         this.frameDuration = (double)FrameTimeBase / frameRate;
         this.frameTimeBaseFactor = (double)FrameTimeBase / stopwatch.Frequency;
-        this.ImageFormat = new ImageFormat(captureArea.Size, AudioVideoCore.PixelFormat.Rgb32);
+        this.ImageFormat = new ImageFormat(captureArea.Size, AudioVideoCore.PixelFormat.BGRA);
 
         this.logStatisticsNextFrameNumber = frameRate;
 
