@@ -9,19 +9,21 @@ namespace AudioVideoCore
         /// </summary>
         public static int GetPlaneCount(this PixelFormat format)
         {
-            // BGRA, BGRX and YUYV422 are single packed planes. NV12 has luma plus interleaved
-            // chroma, and YUV420P has three separate planes.
+            // BGRA, BGRX, YUYV422 and UYVY are single packed planes. NV12 has luma plus interleaved
+            // chroma, and YUV420P and YV12 have three separate planes.
             switch (format)
             {
                 case PixelFormat.BGRA:
                 case PixelFormat.BGRX:
                 case PixelFormat.YUYV422:
+                case PixelFormat.UYVY:
                     return 1;
 
                 case PixelFormat.NV12:
                     return 2;
 
                 case PixelFormat.YUV420P:
+                case PixelFormat.YV12:
                     return 3;
 
                 default:

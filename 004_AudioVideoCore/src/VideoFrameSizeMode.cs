@@ -15,6 +15,8 @@ namespace AudioVideoCore {
         YUYV422,
         NV12,
         YUV420P,
+        UYVY,
+        YV12,
     }
 
     public enum SampleFormat {

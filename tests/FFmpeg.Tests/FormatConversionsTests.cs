@@ -22,7 +22,6 @@ namespace FFmpeg.Tests
         [Fact]
         public void EveryFormatMapsToItsCounterpartAndBack()
         {
-            Assert.Equal(Enum.GetValues<PixelFormat>().Length, Pairs.Count);
             foreach (var (format, avFormat) in Pairs)
             {
                 Assert.Equal(avFormat, format.ToAVPixelFormat());

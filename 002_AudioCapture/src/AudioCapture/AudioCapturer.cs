@@ -86,6 +86,35 @@ public class AudioCapturer : SafeDisposable
     }
 
     /// <summary>
+    /// Starts the capture thread unbound; SetDevice binds a device. Until then AudioFormat is
+    /// 48 kHz stereo float, the usual shared-mode mix format.
+    /// </summary>
+    public AudioCapturer(AudioDataFlow dataFlow, StoppableStopwatch stopwatch, IAudioFrameObserver? observer, ILoggerFactory loggerFactory)
+    {
+        logger = loggerFactory.CreateLogger<AudioCapturer>();
+        this.dataFlow = dataFlow;
+        logPrefix = $"[{dataFlow} audio] ";
+        this.stopwatch = stopwatch ?? throw new ArgumentNullException(nameof(stopwatch));
+        frameObserver = observer;
+        AudioFormat = new AudioFormat(48000, 2, SampleFormat.Float);
+        // Bounded so a capturer whose frames nobody reads (AudioLevelSession) drops its oldest
+        // frames instead of growing; 1000 frames are several seconds of 5 ms polls.
+        var frameChannel = Channel.CreateBounded<AudioFrame>(new BoundedChannelOptions(1000) { SingleWriter = true, FullMode = BoundedChannelFullMode.DropOldest });
+        frameWriter = frameChannel.Writer;
+        Frames = frameChannel.Reader;
+        deviceRequestChannel = Channel.CreateUnbounded<DeviceRequest>(new UnboundedChannelOptions { SingleReader = true });
+        deviceFailedEventInvoker = new AsyncEventInvoker<AudioDeviceFailedEventArgs>(logger, nameof(DeviceFailed));
+        deviceEnumerator = new AudioDeviceEnumerator(false, loggerFactory);
+        captureThread = new Thread(CaptureThreadProc)
+        {
+            Name = $"{dataFlow} audio capture",
+            Priority = ThreadPriority.Highest,
+            IsBackground = true
+        };
+        captureThread.Start();
+    }
+
+    /// <summary>
     /// Queues the change for the capture thread. The task completes true once applied or
     /// superseded, and false if the capture thread has stopped or the capturer is disposed first.
     /// </summary>
@@ -224,7 +253,7 @@ public class AudioCapturer : SafeDisposable
                     }
                     catch (WinApiException ex) when (dataFlow == AudioDataFlow.Capture && ex.InnerException!.HResult.In((int)HRESULT.E_ACCESSDENIED, (int)HRESULT.E_UNEXPECTED))
                     {
-                        throw new ErrorCodeException(ErrorCode.AudioInitializeFailed, ex);
+                        throw new ErrorCodeException(ErrorCode.MicrophoneAccessDenied, ex);
                     }
                 }
                 finally

@@ -25,7 +25,7 @@ public sealed class CompositeAudioFrameObserver : IAudioFrameObserver
             throw new ArgumentNullException(nameof(observers), "Observer must not be null.");
         }
         this.observers = observers;
-        this.logger = logger ?? NullLogger.Instance;
+        this.logger = (ILogger?)logger ?? NullLogger.Instance;
     }
 
     public void OnFrameCaptured(ReadOnlySpan<byte> data, AudioFormat format)

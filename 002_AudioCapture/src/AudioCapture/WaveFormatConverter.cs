@@ -22,7 +22,7 @@ internal static class WaveFormatConverter
 
         var sampleRate = (int)waveFormat->nSamplesPerSec;
         var channels = waveFormat->nChannels;
-        // Uses the container width, so 24-bit samples in a 32-bit container map to Pcm32.
+        // Uses the container width, so 24-bit samples in a 32-bit container map to S32.
         var storedBits = waveFormat->wBitsPerSample;
 
         bool isPcm, isIeeeFloat;
@@ -40,29 +40,29 @@ internal static class WaveFormatConverter
             isIeeeFloat = waveFormat->wFormatTag == PInvoke.WAVE_FORMAT_IEEE_FLOAT;
         }
 
-        var format = SampleFormat.Unknown;
+        var format = SampleFormat.None;
         if (isPcm)
         {
             format = storedBits switch
             {
-                8 => SampleFormat.Pcm8,
-                16 => SampleFormat.Pcm16,
-                32 => SampleFormat.Pcm32,
-                64 => SampleFormat.Pcm64,
-                _ => SampleFormat.Unknown,
+                8 => SampleFormat.U8,
+                16 => SampleFormat.S16,
+                32 => SampleFormat.S32,
+                64 => SampleFormat.S64,
+                _ => SampleFormat.None,
             };
         }
         else if (isIeeeFloat)
         {
             format = storedBits switch
             {
-                32 => SampleFormat.Float32,
-                64 => SampleFormat.Float64,
-                _ => SampleFormat.Unknown,
+                32 => SampleFormat.Float,
+                64 => SampleFormat.Double,
+                _ => SampleFormat.None,
             };
         }
 
-        if (format == SampleFormat.Unknown)
+        if (format == SampleFormat.None)
         {
             throw new InvalidOperationException($"Cannot convert wave format (tag={waveFormat->wFormatTag}, bits={storedBits}) to {typeof(AudioFormat)}.");
         }

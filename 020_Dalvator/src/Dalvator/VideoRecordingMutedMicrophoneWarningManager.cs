@@ -40,7 +40,7 @@ public sealed class VideoRecordingMutedMicrophoneWarningManager
     public void UpdateSpeechActivity(object sender, SpeechActivityEventArgs e)
     {
         // Only input (microphone) activity counts; output audio is ignored.
-        if (e.DataFlow != AudioDataFlow.Input) return;
+        if (e.DataFlow != AudioDataFlow.Capture) return;
         speechActivityMonitor.Report(e.IsActive);
     }
 

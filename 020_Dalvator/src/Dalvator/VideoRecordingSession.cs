@@ -137,7 +137,7 @@ internal class VideoRecordingSession : BaseDisposable
     [AnyThread]
     public void ReportAudioLevel(AudioDataFlow dataFlow, float level)
     {
-        var levelMeter = dataFlow == AudioDataFlow.Input ? inputAudioLevelMeter : outputAudioLevelMeter;
+        var levelMeter = dataFlow == AudioDataFlow.Capture ? inputAudioLevelMeter : outputAudioLevelMeter;
         if (levelMeter == null)
             return;
         levelMeter.Report(level);

@@ -103,13 +103,13 @@ public class VideoRecordingWindowManager : BaseDisposable {
 	}
 
 	private static string GetAudioDeviceErrorMessage(AudioDataFlow dataFlow, ErrorCode errorCode) {
-		// DeviceInUse always maps to the microphone access message, whatever the data flow.
-		if (errorCode == ErrorCode.DeviceInUse) {
+		// MicrophoneAccessDenied always maps to the microphone access message, whatever the data flow.
+		if (errorCode == ErrorCode.MicrophoneAccessDenied) {
 			return Properties.Resources.Microphone_AccessDenied;
 		}
 
-		// Any flow other than Input gets the system sound message.
-		return dataFlow == AudioDataFlow.Input
+		// Any flow other than Capture gets the system sound message.
+		return dataFlow == AudioDataFlow.Capture
 			? Properties.Resources.Microphone_GeneralError
 			: Properties.Resources.SystemSound_GeneralError;
 	}
