@@ -298,7 +298,7 @@ namespace CameraCapture
 		private VideoMediaType SelectOptimalVideoMediaType(Size requestedFrameSize, int requestedFrameRate)
 		{
 			var filteredVideoMediaTypes = this.nativeVideoMediaTypes!
-				.Where(x => x.PixelFormat != PixelFormat.Unknown)
+				.Where(x => x.PixelFormat != PixelFormat.None)
 				.ToList();
 			if (filteredVideoMediaTypes.Count == 0)
 				throw new NotSupportedException("None of the camera media types are supported.");
@@ -346,7 +346,7 @@ namespace CameraCapture
 			switch (pixelFormat)
 			{
 				case PixelFormat.UYVY: return 4;
-				case PixelFormat.YUY2: return 3;
+				case PixelFormat.YUYV422: return 3;
 				case PixelFormat.NV12: return 2;
 				case PixelFormat.YV12: return 1;
 				default: return 0;
@@ -507,6 +507,22 @@ namespace CameraCapture
 				this.logStatisticsNextTimestamp += Stopwatch.Frequency;
 				this.capturedFrameCounter = 0;
 			}
+		}
+
+		/// <summary>
+		/// Cancels a frame write the capture thread is waiting on and releases the source reader,
+		/// which frees the camera, and the converter. IsDisposed is already set under the dispose
+		/// lock, so no read is in progress here.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				this.cts.Cancel();
+				this.pixelFormatConverter?.Dispose();
+			}
+
+			ThreadEx.RunInMTA(() => this.sourceReader.Dispose());
 		}
 	}
 }

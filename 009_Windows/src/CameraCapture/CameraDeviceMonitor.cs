@@ -43,7 +43,7 @@ namespace CameraCapture
         /// </summary>
         public CameraDeviceMonitor(MediaFoundationInitializer _, ILogger<CameraDeviceMonitor> logger = null)
         {
-            this.logger = logger ?? Microsoft.Extensions.Logging.Abstractions.NullLogger.Instance;
+            this.logger = (Microsoft.Extensions.Logging.ILogger?)logger ?? Microsoft.Extensions.Logging.Abstractions.NullLogger.Instance;
 
             timer = new System.Threading.Timer(TimerCallback);
 

@@ -51,5 +51,14 @@ namespace CameraCapture
                 return new MediaFoundationRawImage(imageFormat, pbScanline0, pitch, buffer);
             });
         }
+
+        /// <summary>
+        /// Releases this accessor's reference to the buffer; images taken from it must be disposed
+        /// first.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            ThreadEx.RunInMTA(() => buffer.Dispose());
+        }
     }
 }

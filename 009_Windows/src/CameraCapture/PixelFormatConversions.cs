@@ -13,12 +13,12 @@ namespace CameraCapture
         {
             switch (pixelFormat)
             {
-                case PixelFormat.Unknown: return PInvoke.MFVideoFormat_Base;
-                case PixelFormat.BGRA32: return PInvoke.MFVideoFormat_ARGB32;
-                // MFVideoFormat_RGB32 has four bytes per pixel in memory, so BGR24 here means BGR
-                // with an unused fourth byte, not three-byte pixels.
-                case PixelFormat.BGR24: return PInvoke.MFVideoFormat_RGB32;
-                case PixelFormat.YUY2: return PInvoke.MFVideoFormat_YUY2;
+                case PixelFormat.None: return PInvoke.MFVideoFormat_Base;
+                case PixelFormat.BGRA: return PInvoke.MFVideoFormat_ARGB32;
+                // MFVideoFormat_RGB32 has four bytes per pixel in memory: BGR with an unused fourth
+                // byte, not three-byte pixels.
+                case PixelFormat.BGRX: return PInvoke.MFVideoFormat_RGB32;
+                case PixelFormat.YUYV422: return PInvoke.MFVideoFormat_YUY2;
                 case PixelFormat.NV12: return PInvoke.MFVideoFormat_NV12;
 
                 default:
@@ -27,16 +27,16 @@ namespace CameraCapture
         }
 
         /// <summary>
-        /// Any subtype not listed, MJPG included, becomes Unknown.
+        /// Any subtype not listed, MJPG included, becomes None.
         /// </summary>
         public static PixelFormat ToPixelFormat(this Guid pixelFormat)
         {
-            if (pixelFormat == PInvoke.MFVideoFormat_ARGB32) return PixelFormat.BGRA32;
-            if (pixelFormat == PInvoke.MFVideoFormat_RGB32) return PixelFormat.BGR24;
-            if (pixelFormat == PInvoke.MFVideoFormat_YUY2) return PixelFormat.YUY2;
+            if (pixelFormat == PInvoke.MFVideoFormat_ARGB32) return PixelFormat.BGRA;
+            if (pixelFormat == PInvoke.MFVideoFormat_RGB32) return PixelFormat.BGRX;
+            if (pixelFormat == PInvoke.MFVideoFormat_YUY2) return PixelFormat.YUYV422;
             if (pixelFormat == PInvoke.MFVideoFormat_NV12) return PixelFormat.NV12;
 
-            return PixelFormat.Unknown;
+            return PixelFormat.None;
         }
     }
 }

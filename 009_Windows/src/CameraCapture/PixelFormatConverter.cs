@@ -10,7 +10,7 @@ using static Windows.Win32.PInvoke;
 namespace CameraCapture
 {
     /// <summary>
-    /// Converts camera frames of one fixed input format into BGR24 frames of the same size with the
+    /// Converts camera frames of one fixed input format into BGRX frames of the same size with the
     /// Video Processor MFT.
     /// </summary>
     internal class PixelFormatConverter : BaseDisposable
@@ -24,10 +24,10 @@ namespace CameraCapture
         public PixelFormatConverter(ImageFormat inputImageFormat,
             ILogger<PixelFormatConverter> logger)
         {
-            this.logger = logger ?? Microsoft.Extensions.Logging.Abstractions.NullLogger.Instance;
+            this.logger = (ILogger?)logger ?? Microsoft.Extensions.Logging.Abstractions.NullLogger.Instance;
 
             InputImageFormat = inputImageFormat ?? throw new ArgumentNullException(nameof(inputImageFormat));
-            OutputImageFormat = new ImageFormat(inputImageFormat.Width, inputImageFormat.Height, PixelFormat.BGR24);
+            OutputImageFormat = new ImageFormat(inputImageFormat.Width, inputImageFormat.Height, PixelFormat.BGRX);
 
             try
             {
@@ -159,6 +159,11 @@ namespace CameraCapture
                     return (ComPtr<IMFSample>)ppSample;
                 }
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            ThreadEx.RunInMTA(() => transform.Dispose());
         }
     }
 }

@@ -22,7 +22,7 @@ namespace CameraCapture
         {
             get
             {
-                if (PixelFormat != PixelFormat.Unknown)
+                if (PixelFormat != PixelFormat.None)
                 {
                     return PixelFormat.ToString();
                 }
