@@ -270,7 +270,7 @@ namespace ScreenCaptureDda
         {
             this.rotation = rotation;
 
-            if (rotation == Rotation.Identity)
+            if (rotation == Rotation.None)
             {
                 // No rotation required.
                 rotator?.Dispose();

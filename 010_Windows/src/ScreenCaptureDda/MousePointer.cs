@@ -327,8 +327,8 @@ namespace ScreenCaptureDda
                 dstXorPlane += pixelStride;
             }
 
-            this.shapeDrawImage = new RawImage(new ImageFormat(new Size(width, height), PixelFormat.BGRA32), this.shapeDrawBuffer.Ptr, pixelStride);
-            this.shapeXorImage = new RawImage(new ImageFormat(new Size(width, height), PixelFormat.BGRA32), this.shapeXorBuffer.Ptr, pixelStride);
+            this.shapeDrawImage = new RawImage(new ImageFormat(new Size(width, height), PixelFormat.BGRA), this.shapeDrawBuffer.Ptr, pixelStride);
+            this.shapeXorImage = new RawImage(new ImageFormat(new Size(width, height), PixelFormat.BGRA), this.shapeXorBuffer.Ptr, pixelStride);
         }
 
         private void ProcessShapeTypeColor(int width, int height, int stride)
@@ -340,7 +340,7 @@ namespace ScreenCaptureDda
             // source stride and no XOR pass is needed.
             Buffer.MemoryCopy(this.shapeRawBuffer.Ptr, this.shapeDrawBuffer.Ptr, this.shapeDrawBuffer.Size, bufferSize);
 
-            this.shapeDrawImage = new RawImage(new ImageFormat(new Size(width, height), PixelFormat.BGRA32), this.shapeDrawBuffer.Ptr, stride);
+            this.shapeDrawImage = new RawImage(new ImageFormat(new Size(width, height), PixelFormat.BGRA), this.shapeDrawBuffer.Ptr, stride);
             this.shapeXorImage = null;
         }
 
@@ -383,8 +383,8 @@ namespace ScreenCaptureDda
                 dstXorImage += stride;
             }
 
-            this.shapeDrawImage = new RawImage(new ImageFormat(new Size(width, height), PixelFormat.BGRA32), this.shapeDrawBuffer.Ptr, stride);
-            this.shapeXorImage = new RawImage(new ImageFormat(new Size(width, height), PixelFormat.BGRA32), this.shapeXorBuffer.Ptr, stride);
+            this.shapeDrawImage = new RawImage(new ImageFormat(new Size(width, height), PixelFormat.BGRA), this.shapeDrawBuffer.Ptr, stride);
+            this.shapeXorImage = new RawImage(new ImageFormat(new Size(width, height), PixelFormat.BGRA), this.shapeXorBuffer.Ptr, stride);
         }
 
         private void DrawPointerHighlight(RawImage image)

@@ -26,7 +26,7 @@ namespace ScreenCaptureDda
             MousePointer? mousePointer,
             ILogger<ScreenCapturerDda>? logger = null)
         {
-            this.logger = logger ?? NullLogger.Instance;
+            this.logger = (ILogger?)logger ?? NullLogger.Instance;
 
             // Only the origin and size are checked here; whether the area fits inside the monitor
             // is not checked.
@@ -70,7 +70,7 @@ namespace ScreenCaptureDda
                 throw new ArgumentException("Image size does not match capture area size.", nameof(image));
             }
 
-            if (image.Format.PixelFormat != PixelFormat.BGRA32)
+            if (image.Format.PixelFormat != PixelFormat.BGRA)
             {
                 throw new ArgumentException($"Unsupported pixel format: {image.Format.PixelFormat}.", nameof(image));
             }
@@ -127,7 +127,7 @@ namespace ScreenCaptureDda
             if (error == HRESULT.DXGI_ERROR_UNSUPPORTED)
             {
                 this.logger.LogWarning($"{nameof(IDXGIOutput1)}.{nameof(IDXGIOutput1.DuplicateOutput)}(): Unsupported");
-                throw new ErrorCodeException(ErrorCode.N004_ScreenCaptureMethodNotSupported, new DirectXException($"{nameof(IDXGIOutput1)}.{nameof(IDXGIOutput1.DuplicateOutput)}()", Marshal.GetExceptionForHR(error)));
+                throw new ErrorCodeException(ErrorCode.DuplicateOutputUnsupported, new DirectXException($"{nameof(IDXGIOutput1)}.{nameof(IDXGIOutput1.DuplicateOutput)}()", Marshal.GetExceptionForHR(error)));
             }
 
             error.ThrowOnFailure($"{nameof(IDXGIOutput1)}.{nameof(IDXGIOutput1.DuplicateOutput)}()");

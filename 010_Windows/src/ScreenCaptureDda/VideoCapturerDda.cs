@@ -56,7 +56,7 @@ namespace ScreenCaptureDda
             StoppableStopwatch stopwatch,
             ILogger<VideoCapturerDda>? logger = null)
         {
-            this.logger = logger ?? NullLogger.Instance;
+            this.logger = (ILogger?)logger ?? NullLogger.Instance;
 
             // The area must start on or right of the monitor origin and be non-empty.
             if (captureArea.Left < 0 || captureArea.Top < 0 || captureArea.Width <= 0 || captureArea.Height <= 0)
@@ -75,7 +75,7 @@ namespace ScreenCaptureDda
             frameDuration = (double)FrameTimeBase / frameRate;
             // Converts stopwatch ticks to microseconds, for example a 10 MHz frequency gives 0.1.
             frameTimeBaseFactor = (double)FrameTimeBase / stopwatch.Frequency;
-            ImageFormat = new ImageFormat(captureArea.Size, PixelFormat.BGRA32);
+            ImageFormat = new ImageFormat(captureArea.Size, PixelFormat.BGRA);
             logStatisticsNextFrameNumber = frameRate;
 
             try
@@ -128,10 +128,10 @@ namespace ScreenCaptureDda
             if (hr == HRESULT.DXGI_ERROR_UNSUPPORTED)
             {
                 logger.LogWarning("IDXGIOutput1.DuplicateOutput(): Unsupported");
-                // Unsupported is not retried; it is reported as an unavailable resource so callers
+                // Unsupported is not retried; it is reported as DuplicateOutputUnsupported so callers
                 // can tell it apart from other DirectX failures.
                 throw new ErrorCodeException(
-                    ErrorCode.RequestedResourceUnavailable,
+                    ErrorCode.DuplicateOutputUnsupported,
                     new DirectXException("IDXGIOutput1.DuplicateOutput()", Marshal.GetExceptionForHR(hr)));
             }
             else if (hr == HRESULT.E_ACCESSDENIED)
@@ -159,7 +159,7 @@ namespace ScreenCaptureDda
                 $"{nameof(ID3D11DeviceContext)}.{nameof(ID3D11DeviceContext.Map)}(stagingTexture, READ)");
             try
             {
-                var image = new UnmanagedRawImage(ImageFormat, (IntPtr)data.pData, (int)data.RowPitch);
+                var image = new UnmanagedRawImage(ImageFormat, data.pData, (int)data.RowPitch);
 
                 // The pointer is drawn into the mapped staging copy, not the desktop surface.
                 mousePointer?.Draw(image);

@@ -18,7 +18,7 @@ using Windows.Win32.Graphics.Gdi;
 namespace ScreenCaptureGdi;
 
 /// <summary>
-/// Captures one fixed rectangle of the virtual screen per call into a Rgb32 frame of exactly that
+/// Captures one fixed rectangle of the virtual screen per call into a BGRA frame of exactly that
 /// size.
 /// </summary>
 public class ScreenCapturerGdi
@@ -56,7 +56,7 @@ public class ScreenCapturerGdi
             throw new ArgumentException("Image size does not match capture area size.", nameof(image));
         }
 
-        if (image.Format.PixelFormat != PixelFormat.Rgb32)
+        if (image.Format.PixelFormat != PixelFormat.BGRA)
         {
             throw new ArgumentException($"Unsupported pixel format: {image.Format.PixelFormat}.", nameof(image));
         }
@@ -138,7 +138,7 @@ public class ScreenCapturerGdi
                     // 1080 is stored as -1080.
                     bmi.bmiHeader.biHeight = -captureArea.Height; // top-down
                     bmi.bmiHeader.biPlanes = 1;
-                    // This gives 32 bits per pixel, matching Rgb32. Each row is width × 4 bytes,
+                    // This gives 32 bits per pixel, matching BGRA. Each row is width × 4 bytes,
                     // so no row padding is needed.
                     bmi.bmiHeader.biBitCount = sizeof(uint) * 8;
                     bmi.bmiHeader.biCompression = 0u; // BI_RGB
