@@ -9,5 +9,6 @@ namespace VideoModuleContract
         DuplicateOutputUnsupported,
         MicrophoneAccessDenied,
         SourceNotFound,
+        VideoAdapterError,
     }
 }

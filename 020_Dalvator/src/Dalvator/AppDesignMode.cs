@@ -15,7 +15,7 @@ internal static class AppDesignMode
     {
         // The license manager detects design time for component hosts before the WPF metadata is
         // consulted.
-        if (LicenseManager.UsageMode == LicenseUsageMode.Designtime)
+        if (System.ComponentModel.LicenseManager.UsageMode == LicenseUsageMode.Designtime)
         {
             Enabled = true;
             return;

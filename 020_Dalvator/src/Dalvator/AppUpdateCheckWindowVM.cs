@@ -39,7 +39,7 @@ namespace Dalvator {
 		[ObservableProperty] bool updatesAvailable;
 
 		public AppUpdateCheckWindowVM(Settings settings, AppInfoProvider appInfoProvider, IMediator mediator, IHttpClientFactory httpClientFactory, ILogger<AppUpdateCheckWindowVM> logger) {
-			this.logger = logger ?? NullLogger.Instance;
+			this.logger = (ILogger?)logger ?? NullLogger.Instance;
 			this.settings = settings;
 			this.mediator = mediator;
 			this.httpClientFactory = httpClientFactory;

@@ -4,7 +4,7 @@ using Commands;
 
 using AudioDevices;
 
-using Common;
+using global::Common;
 
 using MediatR;
 

@@ -65,8 +65,8 @@ public partial class ClipboardService
     public void SetImage(RawImage image)
     {
         if (image == null) throw new ArgumentNullException(nameof(image));
-        // Only 24- and 32-bit BGR layouts are accepted as a DIB payload.
-        if (!image.Format.PixelFormat.In(PixelFormat.Bgr24, PixelFormat.Bgra32)) throw new ArgumentException($"Unsupported pixel format {image.Format.PixelFormat}.", nameof(image));
+        // Only the 32-bit BGRX and BGRA layouts are accepted as a DIB payload.
+        if (!image.Format.PixelFormat.In(PixelFormat.BGRX, PixelFormat.BGRA)) throw new ArgumentException($"Unsupported pixel format {image.Format.PixelFormat}.", nameof(image));
 
         try
         {

@@ -41,7 +41,7 @@ public class CloudFileUploadService
     public async Task<string> UploadFile(string filePath, CloudFileUploadType fileType, string baseFileName, string fileExtension, string windowTitle, bool isScrollingCapture = false, bool respectSilentMode = true)
     {
         // The window is shown unless silent mode is on and the caller asked to respect it.
-        using var progressSession = progressWindowService.TryShow(Resources.Progress_UploadingFileToCloud, showWindow: !respectSilentMode || !settings.SilentMode);
+        using var progressSession = progressWindowService.TryShow(Resources.Progress_UploadingFileToCloud, showUi: !respectSilentMode || !settings.SilentMode);
 
         // Waits for a new id when the stock is empty; the session token cancels the wait and the
         // upload.
@@ -94,11 +94,11 @@ public class CloudFileUploadService
             // depending on license state.
             if (!licenseInfoVM.IsPro)
             {
-                notificationService.ShowError(Resources.Notify_CloudStorageQuotaExceeded_DeleteOrBuyPro, x => x.WithCommand(new ShowSettingsWindowCommand(showLicenseTab: true)));
+                notificationService.ShowError(Resources.Notify_CloudStorageQuotaExceeded_DeleteOrBuyPro, x => x.WithCommand(new ShowSettingsWindowCommand(switchToBuyProTab: true)));
             }
             else if (licenseInfoVM.CanBuy)
             {
-                notificationService.ShowError(Resources.Notify_CloudStorageQuotaExceeded_DeleteOrUpgrade, x => x.WithCommand(new ShowSettingsWindowCommand(showLicenseTab: true)));
+                notificationService.ShowError(Resources.Notify_CloudStorageQuotaExceeded_DeleteOrUpgrade, x => x.WithCommand(new ShowSettingsWindowCommand(switchToBuyProTab: true)));
             }
             else
             {

@@ -8,7 +8,7 @@ namespace Dalvator {
 	/// Hosts one child and, while FixedSize is set, places it along a path from startRect to
 	/// targetRect according to the child's current size.
 	/// </summary>
-	public class ElasticContentHost : Panel {
+	public class ElasticContentHost : System.Windows.Controls.Panel {
 		private Rect startRect;
 		private Rect targetRect;
 		private Point arrangedOffset;

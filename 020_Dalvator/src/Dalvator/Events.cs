@@ -18,7 +18,7 @@ public sealed class AudioDeviceFailedEventArgs : System.EventArgs
 
   internal AudioDeviceFailedEventArgs(IReadOnlyList<string> values)
   {
-    var reader = new VideoModuleProtocolReader(values.Take(FixedValueCount).ToArray(), fixedArgumentCount: FixedValueCount);
+    var reader = new VideoModuleProtocolReader(values.Take(FixedValueCount).ToArray(), expectedCount: FixedValueCount);
     DataFlow = reader.ReadEnum(AudioDataFlow.Capture, AudioDataFlow.Render);
     DeviceId = reader.ReadNonEmptyString("device id");
     ErrorCode = reader.ReadEnum<ErrorCode>();
@@ -32,9 +32,9 @@ public sealed class AudioLevelEventArgs : System.EventArgs
 
   internal AudioLevelEventArgs(IReadOnlyList<string> values)
   {
-    var reader = new VideoModuleProtocolReader(values, fixedArgumentCount: 2);
+    var reader = new VideoModuleProtocolReader(values, expectedCount: 2);
     DataFlow = reader.ReadEnum(AudioDataFlow.Capture, AudioDataFlow.Render);
-    Level = reader.ReadSingle("audio level", minimum: 0f, maximum: 1f);
+    Level = reader.ReadSingle("audio level", minInclusive: 0f, maxInclusive: 1f);
   }
 }
 
@@ -45,7 +45,7 @@ public sealed class RecordingProgressEventArgs : System.EventArgs
 
   internal RecordingProgressEventArgs(IReadOnlyList<string> values)
   {
-    var reader = new VideoModuleProtocolReader(values, fixedArgumentCount: 2);
+    var reader = new VideoModuleProtocolReader(values, expectedCount: 2);
     Duration = reader.ReadTimeSpan("duration");
     MaxDuration = reader.ReadTimeSpan("max duration");
   }
@@ -58,7 +58,7 @@ public sealed class SpeechActivityEventArgs : System.EventArgs
 
   internal SpeechActivityEventArgs(IReadOnlyList<string> values)
   {
-    var reader = new VideoModuleProtocolReader(values, fixedArgumentCount: 2);
+    var reader = new VideoModuleProtocolReader(values, expectedCount: 2);
     DataFlow = reader.ReadEnum(AudioDataFlow.Capture, AudioDataFlow.Render);
     IsActive = reader.ReadFlag("speech activity");
   }

@@ -26,7 +26,7 @@ public partial class FileNameTemplateWindowVM : LocalizableObservableObject {
         IsTemplateValid = value != null;
         if (IsTemplateValid) {
             TemplateText = value!.Text;
-            Preview = value.Format(new FileNameTemplateArgs(Now, Dalvator.Properties.Resources.Settings_FileNameTemplate_Param_WindowTitle_PreviewValue), Use.CurrentCulture);
+            Preview = value.Format(new FileNameTemplateArgs(Now, Dalvator.Properties.Resources.Settings_FileNameTemplate_Param_WindowTitle_PreviewValue));
         }
     }
 

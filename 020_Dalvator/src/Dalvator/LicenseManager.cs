@@ -55,7 +55,7 @@ public class LicenseManager : ILicenseStatusProvider
         this.licenseKeyApiClient = licenseKeyApiClient;
         this.notificationService = notificationService;
         this.mediator = mediator;
-        this.logger = logger ?? NullLogger.Instance;
+        this.logger = (ILogger?)logger ?? NullLogger.Instance;
 
         // The initial state comes from the cached settings without any network call, and the log
         // line is always written.
@@ -64,7 +64,7 @@ public class LicenseManager : ILicenseStatusProvider
 
     // planId is the identifier of the selected subscription
     // If isYearly is null, then the page with all subscriptions will be opened
-    public async Task BuySubscription(string planId, bool? isYearly, string? utmTag = null,
+    public async Task BuySubscription(string? planId = null, bool? isYearly = null, string? utmTag = null,
         CancellationToken cancellationToken = default)
     {
         logger.LogInformation("Buying user subscription: plan={planId}, isYearly={isYearly}", planId, isYearly);

@@ -3,8 +3,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Dalvator.Common.Behaviors.Movable;
-using Dalvator.Common.Behaviors.Sizable;
 
 namespace Dalvator;
 
@@ -89,7 +87,7 @@ public partial class LineObjectVM : ResizableObjectVM<LineHandle> {
         obj.StartPoint = state.startPoint;
         obj.EndPoint = state.endPoint;
         obj.SetZIndex(state.zIndex);
-      }, scale: static (state, factor) => {
+      }, rescaleState: static (state, factor) => {
         return (state.startPoint.Scale(factor), state.endPoint.Scale(factor), state.zIndex);
       }));
   }
@@ -125,7 +123,7 @@ public partial class LineObjectVM : ResizableObjectVM<LineHandle> {
       undoManager.RegisterAction(new ChangeObjectStateAction<LineObjectVM, (Point startPoint, Point endPoint)>(UndoActionKind.Resize, this, (sizingBehavior.InitialStartPoint, sizingBehavior.InitialEndPoint), (StartPoint, EndPoint), static (LineObjectVM obj, (Point startPoint, Point endPoint) state) => {
         obj.StartPoint = state.startPoint;
         obj.EndPoint = state.endPoint;
-      }, scale: static (state, factor) => {
+      }, rescaleState: static (state, factor) => {
         return (state.startPoint.Scale(factor), state.endPoint.Scale(factor));
       }));
   }

@@ -4,7 +4,7 @@ using System;
 using System.Threading.Channels;
 using System.Threading.Tasks;
 using Dalvator.Notifications;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon.Core;
 
 namespace Dalvator
 {
@@ -58,12 +58,12 @@ namespace Dalvator
 
         public void ShowMessage(string text, Action<NotificationOptions>? optionsBuilder = null)
         {
-            this.notificationQueue.Writer.TryWrite(new ShowNotification(text, optionsBuilder, BalloonIcon.Info));
+            this.notificationQueue.Writer.TryWrite(new ShowNotification(text, optionsBuilder, NotificationIcon.Info));
         }
 
         public void ShowError(string text, Action<NotificationOptions>? optionsBuilder = null)
         {
-            this.notificationQueue.Writer.TryWrite(new ShowNotification(text, optionsBuilder, BalloonIcon.Error));
+            this.notificationQueue.Writer.TryWrite(new ShowNotification(text, optionsBuilder, NotificationIcon.Error));
         }
 
         private async Task ProcessQueueAsync()

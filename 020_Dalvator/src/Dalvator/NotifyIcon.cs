@@ -1,4 +1,8 @@
-using Hardcodet.Wpf.TaskbarNotification;
+using System.Runtime.InteropServices;
+using System.Windows;
+using H.NotifyIcon;
+using Windows.Win32;
+using Windows.Win32.UI.Shell;
 
 namespace Dalvator;
 
@@ -14,6 +18,19 @@ public partial class NotifyIcon : TaskbarIcon
         TrayPopupResolved.Tag = this;
         Icon = Properties.ProductResources.AppIcon;
         DataContext = notifyIconVM;
+        // The icon is otherwise created on Loaded, which never comes for an icon outside a window.
+        ForceCreate(enablesEfficiencyMode: false);
+    }
+
+    /// <summary>
+    /// The icon's rectangle on screen in pixels, or Rect.Empty when the shell doesn't give it.
+    /// </summary>
+    public Rect GetIconRect()
+    {
+        var identifier = new NOTIFYICONIDENTIFIER { cbSize = (uint)Marshal.SizeOf<NOTIFYICONIDENTIFIER>(), guidItem = TrayIcon.Id };
+        return PInvoke.Shell_NotifyIconGetRect(identifier, out var rect).Succeeded
+            ? new Rect(rect.left, rect.top, rect.Width, rect.Height)
+            : Rect.Empty;
     }
 
     private void TaskbarIcon_TrayLeftMouseUp(object sender, System.Windows.RoutedEventArgs e)

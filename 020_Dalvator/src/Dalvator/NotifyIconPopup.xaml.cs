@@ -5,6 +5,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Windows.Win32;
+using Windows.Win32.UI.Input.KeyboardAndMouse;
 
 namespace Dalvator
 {
@@ -57,8 +58,8 @@ namespace Dalvator
             var cursorPosition = new Point(cursorPoint.X, cursorPoint.Y);
             // Bit 0x8000 of GetAsyncKeyState is set while the button is physically held down at
             // the moment of the call.
-            var leftMouseButtonState = (PInvoke.GetAsyncKeyState((int)VK.VK_LBUTTON) & 0x8000) != 0;
-            var middleMouseButtonState = (PInvoke.GetAsyncKeyState((int)VK.VK_MBUTTON) & 0x8000) != 0;
+            var leftMouseButtonState = (PInvoke.GetAsyncKeyState((int)VIRTUAL_KEY.VK_LBUTTON) & 0x8000) != 0;
+            var middleMouseButtonState = (PInvoke.GetAsyncKeyState((int)VIRTUAL_KEY.VK_MBUTTON) & 0x8000) != 0;
             // Focus lost because the user is pressing on the tray icon itself leaves the popup
             // open, so the icon's own click handler decides what happens instead of this handler
             // closing it first.

@@ -102,7 +102,7 @@ public sealed class OverlayWindowManager<TContext> : BaseDisposable
             // Show comes first so the window handle exists before it is moved; the move puts the
             // window on its monitor, so maximizing fills that monitor.
             context.OverlayWindow.Show();
-            context.OverlayWindow.SetPosition(context.Monitor.GetRectangle().Location, adjustForDpi: true);
+            context.OverlayWindow.SetPosition(context.Monitor.GetRectangle().Location);
             context.OverlayWindow.WindowState = WindowState.Maximized;
         }
     }

@@ -8,19 +8,19 @@ public static class OverlayWindowStateExtensions
     public static bool IsProcess(this OverlayWindowState state)
         => state switch
         {
-            OverlayWindowState.StaticImageTakenProcess or OverlayWindowState.StaticVideoTakenProcess or OverlayWindowState.VideoTakenProcess
-               or OverlayWindowState.ImageTakenProcess => true,
-            OverlayWindowState.EditorDrawing or OverlayWindowState.EditorSelected or OverlayWindowState.EditorCropSelection
-               or OverlayWindowState.EditorCropSelected or OverlayWindowState.EditorActionSelectionProcess
-               or OverlayWindowState.AreaSelectionProcess => true,
+            OverlayWindowState.MovingFrame or OverlayWindowState.ResizingFrame or OverlayWindowState.AdjustingFrame
+               or OverlayWindowState.Canceling => true,
+            OverlayWindowState.DrawingObject or OverlayWindowState.ReadyToMoveObject or OverlayWindowState.MovingObject
+               or OverlayWindowState.ResizingObject or OverlayWindowState.EditingText
+               or OverlayWindowState.Selecting => true,
             _ => false
         };
 
     /// <summary>
-    /// EditorTakenInitial counts as drawing but not as a process, so it can be set without an
+    /// DrawingToolSelected counts as drawing but not as a process, so it can be set without an
     /// active window.
     /// </summary>
-    public static bool IsDrawing(this OverlayWindowState state) => state is OverlayWindowState.EditorDrawing or OverlayWindowState.EditorSelected
-       or OverlayWindowState.EditorCropSelection or OverlayWindowState.EditorCropSelected or OverlayWindowState.EditorActionSelectionProcess
-       or OverlayWindowState.EditorTakenInitial;
+    public static bool IsDrawing(this OverlayWindowState state) => state is OverlayWindowState.DrawingObject or OverlayWindowState.ReadyToMoveObject
+       or OverlayWindowState.MovingObject or OverlayWindowState.ResizingObject or OverlayWindowState.EditingText
+       or OverlayWindowState.DrawingToolSelected;
 }

@@ -135,9 +135,9 @@ public partial class OverlayWindowVM : LocalizableObservableObject
     [RelayCommand]
     private void StartDraw(MouseButtonEventArgs e)
     {
-        // A drag can only start from Initial while not capturing. Capturing the mouse keeps move
+        // A drag can only start from Selected while not capturing. Capturing the mouse keeps move
         // and up events arriving when the pointer leaves the element.
-        if (stateManager.State != OverlayWindowState.Initial || stateManager.IsCapturing)
+        if (stateManager.State != OverlayWindowState.Selected || stateManager.IsCapturing)
         {
             return;
         }
@@ -191,7 +191,7 @@ public partial class OverlayWindowVM : LocalizableObservableObject
     [RelayCommand]
     private void StartMove(MouseButtonEventArgs e)
     {
-        if (stateManager.State != OverlayWindowState.Initial || stateManager.IsCapturing)
+        if (stateManager.State != OverlayWindowState.Selected || stateManager.IsCapturing)
         {
             return;
         }
@@ -447,9 +447,9 @@ public partial class OverlayWindowVM : LocalizableObservableObject
                 return false;
         }
 
-        // Arrow keys only move or resize the frame in the Initial state and while not capturing.
+        // Arrow keys only move or resize the frame in the Selected state and while not capturing.
         // In any other state they are still reported as handled, which returns true.
-        if (stateManager.State == OverlayWindowState.Initial && !stateManager.IsCapturing)
+        if (stateManager.State == OverlayWindowState.Selected && !stateManager.IsCapturing)
         {
             var screenPixelSize = visual.GetScreenPixelSize();
 
@@ -548,11 +548,11 @@ public partial class OverlayWindowVM : LocalizableObservableObject
 
     private void UpdateFloatingObjectVisibility()
     {
-        // The floating preview shows in Initial only before any area exists. In
+        // The floating preview shows in Selected only before any area exists. In
         // DrawingToolSelected or EditingText it shows only over the drawing zone. The && binds
         // tighter than the second or, so the zone check applies to both of those states.
         FloatingObjectVisible = FloatingObject is not null && IsMouseOverWindow &&
-                                ((stateManager.State == OverlayWindowState.Initial &&
+                                ((stateManager.State == OverlayWindowState.Selected &&
                                   !areaSelectionManager.HasArea)
                                  || (stateManager.State is OverlayWindowState.DrawingToolSelected
                                          or OverlayWindowState.EditingText && IsMouseOverFloatingZone()));

@@ -141,7 +141,7 @@ namespace Dalvator
                         obj.UpdateProperties();
                         obj.SetZIndex(state.zIndex);
                     },
-                    useSpatialZIndex: false,
+                    mergeEnabled: false,
                     static (state, factor) => (state.offset * factor, state.zIndex)
                 ));
             }

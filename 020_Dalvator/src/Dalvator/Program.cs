@@ -40,7 +40,7 @@ namespace Dalvator
             mutex = new Mutex(true, appMutexName, out bool isNew);
             if (!isNew)
             {
-                if (cmdLine.Action == CommandLineAction.Unknown)
+                if (cmdLine.Action == CommandLineAction.None)
                 {
                     // A plain second launch with no action brings up settings in the running
                     // instance.

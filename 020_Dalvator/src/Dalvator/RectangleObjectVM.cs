@@ -77,7 +77,7 @@ namespace Dalvator
                         obj.Rect = state.rect;
                         obj.SetZIndex(state.zIndex);
                     },
-                    useSpatialZIndex: false,
+                    mergeEnabled: false,
                     static (state, factor) =>
                     {
                         // state is a copy of the tuple, so scaling its rect and returning it
@@ -117,7 +117,7 @@ namespace Dalvator
                     sizingBehavior.InitialRect,
                     Rect,
                     static (obj, state) => obj.Rect = state,
-                    useSpatialZIndex: false,
+                    mergeEnabled: false,
                     static (state, factor) =>
                     {
                         state.Scale(factor, factor);

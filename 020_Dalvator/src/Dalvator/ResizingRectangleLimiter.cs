@@ -5,6 +5,7 @@ using System.Linq;
 using Rect = System.Drawing.Rectangle;
 using Size = System.Drawing.Size;
 using Math = System.Math;
+using Native = Windows.Win32.PInvoke;
 
 namespace Dalvator
 {

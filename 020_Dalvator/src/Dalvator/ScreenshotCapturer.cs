@@ -29,7 +29,7 @@ namespace Dalvator
                 return;
             }
 
-            await CaptureCoreAsync(ScreenCaptureApi.Gdi, monitorName, captureArea, sharedMemoryName, showMousePointer);
+            await CaptureCoreAsync(ScreenCaptureApi.GDI, monitorName, captureArea, sharedMemoryName, showMousePointer);
 
             if (IsEntireImageBlack(captureArea.Size, sharedMemoryName))
             {
@@ -40,9 +40,9 @@ namespace Dalvator
         private Task CaptureCoreAsync(ScreenCaptureApi api, string monitorName, Rectangle captureArea, string sharedMemoryName, bool showMousePointer)
         {
             // All APIs except GDI expect the capture area relative to the monitor
-            if (api != ScreenCaptureApi.Gdi)
+            if (api != ScreenCaptureApi.GDI)
             {
-                var monitor = new Common.MonitorInfo(monitorName);
+                var monitor = new global::Common.MonitorInfo(monitorName);
                 var monitorArea = monitor.GetRectangle();
                 captureArea.Offset(-monitorArea.X, -monitorArea.Y);
             }
@@ -56,7 +56,7 @@ namespace Dalvator
         /// </summary>
         private static bool IsEntireImageBlack(System.Drawing.Size imageSize, string sharedMemoryName)
         {
-            using var sharedMemoryImage = new AudioVideoCore.SharedMemoryRawImage(new AudioVideoCore.ImageFormat(imageSize), sharedMemoryName);
+            using var sharedMemoryImage = new AudioVideoCore.SharedMemoryRawImage(new AudioVideoCore.ImageFormat(imageSize, AudioVideoCore.PixelFormat.BGRA), sharedMemoryName);
             using var imageDataHandle = ((AudioVideoCore.RawImage)sharedMemoryImage).Data[0].Pin();
             var pixelsCount = ((AudioVideoCore.RawImage)sharedMemoryImage).Format.Width * ((AudioVideoCore.RawImage)sharedMemoryImage).Format.Height;
             unsafe

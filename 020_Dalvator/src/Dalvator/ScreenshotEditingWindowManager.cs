@@ -111,7 +111,7 @@ namespace Dalvator
             foreach (var monitor in VirtualScreen.GetMonitors())
             {
                 var monitorRect = monitor.GetRectangle();
-                var image = new SharedMemoryRawImage(new ImageFormat(monitorRect.Size, PixelFormat.Bgra32));
+                var image = new SharedMemoryRawImage(new ImageFormat(monitorRect.Size, PixelFormat.BGRA));
 
                 // Monitors are captured one after another, so a multi-monitor setup pays the sum
                 // of the capture times.
@@ -120,7 +120,7 @@ namespace Dalvator
                     monitorRect,
                     image.SharedMemoryName!,
                     settings.DrawCursorOnScreenshot,
-                    ScreenCaptureApi.Window);
+                    ScreenCaptureApi.GDI);
                 images.Add(monitor.MonitorName, image);
             }
 
@@ -213,8 +213,6 @@ namespace Dalvator
         {
             switch (stateManager.State)
             {
-                case OverlayWindowState.None:
-                    break;
                 case OverlayWindowState.Selecting:
                     HidePanels();
                     break;
@@ -314,7 +312,7 @@ namespace Dalvator
             {
                 // Passing through Selecting, with the VM as the source, before clearing makes the
                 // state change handler hide the panels and bring the hints back.
-                stateManager.SetState(OverlayWindowState.Selecting, changedBy: vm);
+                stateManager.SetState(OverlayWindowState.Selecting, activeWindowVM: vm);
                 areaSelectionManager.Clear();
                 stateManager.SetState(OverlayWindowState.Selected);
 
@@ -338,7 +336,7 @@ namespace Dalvator
 
             // Ctrl toggles the editor only before a selection has been made; afterwards Ctrl is
             // left for the drawing shortcuts.
-            if (stateManager.State == OverlayWindowState.None && !areaSelectionManager.HasArea ||
+            if (stateManager.State == OverlayWindowState.Selected && !areaSelectionManager.HasArea ||
                 stateManager.State == OverlayWindowState.Selecting)
             {
                 screenshotEditorShowState.ToggleShouldShow();
@@ -493,13 +491,13 @@ namespace Dalvator
                     // has to lie on one monitor.
                     var croppedImage = new System.Windows.Media.Imaging.CroppedBitmap(screen, new System.Windows.Int32Rect(screenRelativeAreaSelected.X, screenRelativeAreaSelected.Y, screenRelativeAreaSelected.Width, screenRelativeAreaSelected.Height));
 
-                    image = new SharedMemoryRawImage(new ImageFormat(screenRelativeAreaSelected.Size, PixelFormat.Bgra32));
+                    image = new SharedMemoryRawImage(new ImageFormat(screenRelativeAreaSelected.Size, PixelFormat.BGRA));
                     fixed (byte* buffer = image.Data[0].Span)
                     {
                         // The buffer size passed is stride times height; for example a
                         // 200-pixel-wide Bgra32 row has a stride of 800 bytes, and 100 rows make
                         // 80000 bytes.
-                        croppedImage.CopyPixels(new IntPtr(buffer), image.Stride[0] * image.Format.Height, image.Stride[0]);
+                        croppedImage.CopyPixels(System.Windows.Int32Rect.Empty, new IntPtr(buffer), image.Stride[0] * image.Format.Height, image.Stride[0]);
                     }
 
                     if (printDialogService is not null)
@@ -609,7 +607,7 @@ namespace Dalvator
             ScreenshotEditingActionWindowVM actionWindowVM, ScreenshotEditingAiWindowVM aiWindowVM)
         {
             // The overlay is not excluded from capture.
-            var window = new OverlayWindow(excludeFromCapture: false);
+            var window = new OverlayWindow(createForVideo: false);
             window.PreviewKeyDown += Window_PreviewKeyDown;
             window.PreviewMouseWheel += Window_PreviewMouseWheel;
             window.PreviewMouseRightButtonDown += OverlayWindow_PreviewMouseRightButtonDown;

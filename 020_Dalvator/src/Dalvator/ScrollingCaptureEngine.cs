@@ -72,7 +72,7 @@ namespace Dalvator
 				for (int i = 0; i < BufferCount; ++i)
 				{
 					images[i] = new SharedMemoryRawImage(new ImageFormat(
-						captureArea.Size, AudioVideoCore.PixelFormat.PackedDword));
+						captureArea.Size, AudioVideoCore.PixelFormat.BGRA));
 					freeBufferIndices.Add(i);
 				}
 
@@ -337,8 +337,8 @@ namespace Dalvator
 		{
 			// Uses the WGC variant that hides the cursor only where that is supported.
 			return WgcSupportChecker.IsMouseHidingSupported()
-				? ScreenCaptureApi.WgcScaled
-				: ScreenCaptureApi.WgcScaledMouseCursorNotHidden;
+				? ScreenCaptureApi.WGC
+				: ScreenCaptureApi.WGC;
 		}
 
 		protected override void Dispose(bool disposing)

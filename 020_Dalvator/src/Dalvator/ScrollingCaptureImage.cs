@@ -65,7 +65,7 @@ namespace Dalvator
 		public int AddFragment(RawImage image, int offsetY, int lineCount, int overwriteLineCount = 0, bool drawDebugFragmentBoundaryLine = false, int? debugFragmentIndex = null)
 		{
 			if (image is null) throw new ArgumentNullException(nameof(image));
-			if (!image.Format.PixelFormat.In(AudioVideoCore.PixelFormat.PackedDword, AudioVideoCore.PixelFormat.Bgr24))
+			if (!image.Format.PixelFormat.In(AudioVideoCore.PixelFormat.BGRA, AudioVideoCore.PixelFormat.BGRX))
 				throw new ArgumentException($"Unsupported pixel format {image.Format.PixelFormat}.", nameof(image));
 			if (image.Format.Width != width)
 				throw new ArgumentException("Image width must match scrolling image width.", nameof(image));
@@ -145,7 +145,7 @@ namespace Dalvator
 		public unsafe void CopyTo(RawImage image)
 		{
 			if (image is null) throw new ArgumentNullException(nameof(image));
-			if (!image.Format.PixelFormat.In(AudioVideoCore.PixelFormat.PackedDword, AudioVideoCore.PixelFormat.Bgr24))
+			if (!image.Format.PixelFormat.In(AudioVideoCore.PixelFormat.BGRA, AudioVideoCore.PixelFormat.BGRX))
 				throw new ArgumentException($"Unsupported pixel format {image.Format.PixelFormat}.", nameof(image));
 
 			lock (InternalDisposeLockObject)

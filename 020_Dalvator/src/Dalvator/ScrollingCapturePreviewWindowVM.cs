@@ -20,7 +20,7 @@ public partial class ScrollingCapturePreviewWindowVM : LocalizableObservableObje
 
     public ScrollingCapturePreviewWindowVM(ILogger<ScrollingCapturePreviewWindowVM>? logger)
     {
-        this.logger = logger ?? NullLogger.Instance;
+        this.logger = (ILogger?)logger ?? NullLogger.Instance;
     }
 
     [ObservableProperty] private BitmapSource? previewBitmap;

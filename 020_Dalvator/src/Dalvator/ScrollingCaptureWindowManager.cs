@@ -184,8 +184,6 @@ public class ScrollingCaptureWindowManager
                 }
                 break;
             case OverlayWindowState.Selected:
-            case OverlayWindowState.Captured:
-            case OverlayWindowState.Editing:
                 HideStartPanel();
                 break;
             case OverlayWindowState.Canceled:
@@ -406,7 +404,7 @@ public class ScrollingCaptureWindowManager
             {
                 // The result is copied into a new image because Hide disposes the engine and its
                 // image right after.
-                image = new UnmanagedRawImage(new ImageFormat(engine.Image.Width, engine.Image.Height, PixelFormat.BGRA32));
+                image = new UnmanagedRawImage(new ImageFormat(engine.Image.Width, engine.Image.Height, PixelFormat.BGRA));
                 engine.Image.CopyTo(image);
                 // The selection is stored only for actions that produce an image, not for Close.
                 lastSelectionAreaStore.Save(areaSelectionManager);
@@ -428,7 +426,7 @@ public class ScrollingCaptureWindowManager
 
     private OverlayContext CreateOverlayContext(MonitorInfo monitor)
     {
-        var overlayWindow = new OverlayWindow(showSelectionHints: true);
+        var overlayWindow = new OverlayWindow(createForVideo: true);
         overlayWindow.PreviewKeyDown += Window_PreviewKeyDown;
         overlayWindow.PreviewMouseRightButtonDown += OverlayWindow_PreviewMouseRightButtonDown;
 

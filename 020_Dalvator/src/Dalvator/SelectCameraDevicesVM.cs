@@ -37,7 +37,7 @@ public partial class SelectCameraDevicesVM : LocalizableObservableObject
       SettingsManager settingsManager, Dispatcher dispatcher,
       CameraDeviceMonitor cameraDeviceMonitor, ILogger<SelectCameraDevicesVM>? logger)
    {
-      this.logger = logger ?? NullLogger.Instance;
+      this.logger = (ILogger?)logger ?? NullLogger.Instance;
       this.settingsManager = settingsManager;
       settings = settingsManager.Settings;
       this.dispatcher = dispatcher;

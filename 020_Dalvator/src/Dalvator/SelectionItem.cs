@@ -12,7 +12,7 @@ namespace Dalvator
 
         public bool IsAccessible { get; }
 
-        public SelectionItem(T id, string name, bool isAccessible)
+        public SelectionItem(T id, string name, bool isAccessible = true)
         {
             Id = id;
             Name = name;

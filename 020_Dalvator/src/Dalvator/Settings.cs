@@ -1,4 +1,3 @@
-using MuffLogging;
 using Dalvator.Properties;
 using Newtonsoft.Json;
 using System;
@@ -74,7 +73,7 @@ namespace Dalvator
         [JsonProperty("check_for_updates")]
         public bool CheckForUpdates { get; set; } = true;
 
-        [JsonProperty("editor_default_element"), JsonConverter(typeof(SafeStringEnumConverter), EditorDefaultTool.Area)]
+        [JsonProperty("editor_default_element"), JsonConverter(typeof(SafeStringEnumConverter), EditorDefaultTool.None)]
         public EditorDefaultTool EditorDefaultTool { get; set; }
         [JsonProperty("editor_selected_tool"), JsonConverter(typeof(SafeStringEnumConverter), DrawingTool.None)]
         public DrawingTool EditorSelectedTool { get; set; }
@@ -179,7 +178,7 @@ namespace Dalvator
         /// The default depends on which app build is running, and a stored value replaces it.
         /// </summary>
         [JsonProperty("upload_window_title")]
-        public bool UploadWindowTitle { get; set; } = AppInfoProvider.IsSkrinshoter;
+        public bool UploadWindowTitle { get; set; } = AppInfoProvider.IsSolvivio;
 
         [JsonProperty("use_lr_mouse_for_regio_screenshot")]
         public bool UseMouseForScreenshot { get; set; }

@@ -208,13 +208,13 @@ public partial class SettingsWindowVM : LocalizableObservableObject
     [RelayCommand]
     private Task EditScreenshotFileNameTemplate()
     {
-        return mediator.Send(new ShowFileNameTemplateWindowCommand(isScreenshot: true));
+        return mediator.Send(new ShowFileNameTemplateWindowCommand(isScreenshotTemplate: true));
     }
 
     [RelayCommand]
     private Task EditVideoFileNameTemplate()
     {
-        return mediator.Send(new ShowFileNameTemplateWindowCommand(isScreenshot: false));
+        return mediator.Send(new ShowFileNameTemplateWindowCommand(isScreenshotTemplate: false));
     }
 
     private void SettingsManager_SettingsChanged(object? sender, SettingsChangedEventArgs e)

@@ -151,7 +151,7 @@ namespace Dalvator
             services.AddHostedService<KeyboardHotkeyService>();
             services.AddHostedService<MouseHotkeyService>();
             services.AddHostedService<AppUpdateChecker>((sp) => sp.GetRequiredService<AppUpdateChecker>());
-            if (AppInfoProvider.IsSkrinshoter)
+            if (AppInfoProvider.IsSolvivio)
             {
                 services.AddHostedService<DiagnosticDataSender>();
             }

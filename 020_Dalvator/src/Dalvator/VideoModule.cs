@@ -118,7 +118,7 @@ namespace Dalvator
             try
             {
                 VideoModuleResponse response = await ExecuteWithVideoAdapterRetriesAsync(
-                    VideoModuleCommand.Record,
+                    VideoModuleCommand.start,
                     [
                         VideoModuleProtocolFormatter.FormatEnum(screenCaptureApi),
                         monitorName,
@@ -152,18 +152,18 @@ namespace Dalvator
 
         public Task StopRecordingAsync()
         {
-            return SendCommandWithoutResponseAsync(VideoModuleCommand.StopRecording, [], false);
+            return SendCommandWithoutResponseAsync(VideoModuleCommand.stop, [], false);
         }
 
         public Task CancelRecordingAsync()
         {
-            return SendCommandWithoutResponseAsync(VideoModuleCommand.CancelRecording, [], false);
+            return SendCommandWithoutResponseAsync(VideoModuleCommand.cancel, [], false);
         }
 
         public async Task<bool> TogglePauseAsync()
         {
             VideoModuleConnection currentConnection = await GetConnectionAsync(false).ConfigureAwait(false);
-            VideoModuleResponse response = await currentConnection.SendCommandWithResponseAsync(VideoModuleCommand.TogglePause, [], Timeout.InfiniteTimeSpan).ConfigureAwait(false);
+            VideoModuleResponse response = await currentConnection.SendCommandWithResponseAsync(VideoModuleCommand.togglePause, [], Timeout.InfiniteTimeSpan).ConfigureAwait(false);
             response.EnsureStatus(new[] { "ok" });
             // The paused flag is read from the response values starting at index 1.
             return new VideoModuleProtocolReader((IReadOnlyCollection<string>)response.Values, 1).ReadFlag("paused");
@@ -172,7 +172,7 @@ namespace Dalvator
         public Task SetAudioDeviceAsync(AudioDataFlow dataFlow, string deviceId, bool isMuted)
         {
             return SendCommandWithoutResponseAsync(
-                VideoModuleCommand.SetAudioDevice,
+                VideoModuleCommand.setAudioDevice,
                 [
                     VideoModuleProtocolFormatter.FormatEnum(dataFlow),
                     deviceId ?? "",
@@ -186,7 +186,7 @@ namespace Dalvator
             // Audio level monitoring is the only command without a response that may start the
             // recorder; stop, cancel and device changes need an existing connection.
             return SendCommandWithoutResponseAsync(
-                VideoModuleCommand.StartAudioLevelMonitoring,
+                VideoModuleCommand.audioLevelStart,
                 [
                     inputDeviceId ?? "",
                     VideoModuleProtocolFormatter.FormatFlag(isInputMuted),
@@ -198,13 +198,13 @@ namespace Dalvator
 
         public Task StopAudioLevelMonitoringAsync()
         {
-            return SendCommandWithoutResponseAsync(VideoModuleCommand.StopAudioLevelMonitoring, [], false);
+            return SendCommandWithoutResponseAsync(VideoModuleCommand.audioLevelStop, [], false);
         }
 
         public async Task TakeScreenshotAsync(ScreenCaptureApi screenCaptureApi, string monitorName, Rectangle captureArea, string sharedMemoryName, bool showMousePointer)
         {
             VideoModuleResponse response = await ExecuteWithVideoAdapterRetriesAsync(
-                VideoModuleCommand.TakeScreenshot,
+                VideoModuleCommand.screenshot,
                 [
                     VideoModuleProtocolFormatter.FormatEnum(screenCaptureApi),
                     monitorName,
@@ -219,7 +219,7 @@ namespace Dalvator
         public async Task StartCaptureAsync(ScreenCaptureApi screenCaptureApi, string monitorName, Rectangle captureArea)
         {
             VideoModuleResponse response = await ExecuteWithVideoAdapterRetriesAsync(
-                VideoModuleCommand.StartCapture,
+                VideoModuleCommand.captureStart,
                 [
                     VideoModuleProtocolFormatter.FormatEnum(screenCaptureApi),
                     monitorName,
@@ -233,7 +233,7 @@ namespace Dalvator
         {
             VideoModuleConnection currentConnection = await GetConnectionAsync(false).ConfigureAwait(false);
             VideoModuleResponse response = await currentConnection.SendCommandWithResponseAsync(
-                VideoModuleCommand.GetCaptureFrame,
+                VideoModuleCommand.captureGetFrame,
                 [
                     sharedMemoryName,
                     VideoModuleProtocolFormatter.FormatInt32((int)frameTimeout.TotalMilliseconds),
@@ -245,7 +245,7 @@ namespace Dalvator
 
         public Task StopCaptureAsync()
         {
-            return SendCommandWithoutResponseAsync(VideoModuleCommand.StopCapture, [], false);
+            return SendCommandWithoutResponseAsync(VideoModuleCommand.captureStop, [], false);
         }
 
         private async Task AcceptConnectionsAsync(CancellationToken cancellationToken)
@@ -450,7 +450,7 @@ namespace Dalvator
             // any old one.
             if (currentConnection != null && !currentConnection.IsDisposed)
             {
-                VideoModuleResponse response = await currentConnection.SendCommandWithResponseAsync(VideoModuleCommand.Terminate, [], TerminateTimeout).ConfigureAwait(false);
+                VideoModuleResponse response = await currentConnection.SendCommandWithResponseAsync(VideoModuleCommand.terminate, [], TerminateTimeout).ConfigureAwait(false);
                 response.EnsureStatus(new[] { "ok" });
                 // Waiting for Closed lets the connection count as disposed before the retry loop
                 // asks for a connection, so it gets a new process and not the one that is shutting
@@ -463,18 +463,18 @@ namespace Dalvator
         {
             switch (eventKind)
             {
-                case VideoModuleEvent.RecordingProgress:
+                case VideoModuleEvent.recordingProgress:
                     // The invokes are not awaited, so a slow subscriber does not hold up the
                     // handling of the next message from the recorder.
                     recordingProgressEventInvoker.InvokeAsync(this, new RecordingProgressEventArgs(values));
                     return;
-                case VideoModuleEvent.AudioLevel:
+                case VideoModuleEvent.audioLevel:
                     audioLevelEventInvoker.InvokeAsync(this, new AudioLevelEventArgs(values));
                     return;
-                case VideoModuleEvent.AudioDeviceFailed:
+                case VideoModuleEvent.audioDeviceFailed:
                     audioDeviceFailedEventInvoker.InvokeAsync(this, new AudioDeviceFailedEventArgs(values));
                     return;
-                case VideoModuleEvent.SpeechActivity:
+                case VideoModuleEvent.speechActivity:
                     speechActivityEventInvoker.InvokeAsync(this, new SpeechActivityEventArgs(values));
                     return;
                 default:

@@ -321,16 +321,16 @@ namespace Dalvator
             }
         }
 
-        // State requests are frequent, so they aren't logged
+        // Frame requests are frequent, so they aren't logged
         private static bool CanLogCommand(VideoModuleCommand command)
         {
-            return command != VideoModuleCommand.GetState;
+            return command != VideoModuleCommand.captureGetFrame;
         }
 
-        // Disk space updates and resolution changes are frequent, so they aren't logged
+        // Progress updates and audio levels are frequent, so they aren't logged
         private static bool CanLogEvent(VideoModuleEvent eventKind)
         {
-            return !eventKind.In(VideoModuleEvent.DiskSpace, VideoModuleEvent.ResolutionChanged);
+            return !eventKind.In(VideoModuleEvent.recordingProgress, VideoModuleEvent.audioLevel);
         }
 
         /// <summary>

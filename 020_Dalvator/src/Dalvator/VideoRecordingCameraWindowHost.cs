@@ -1,3 +1,10 @@
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Threading;
+using Common;
+using Microsoft.Extensions.Logging;
+
 namespace Dalvator
 {
     /// <summary>

@@ -1,4 +1,15 @@
+using AudioVideoCore;
+using CameraCapture;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Windows.Threading;
 using Windows.Win32.Foundation;
+using Rectangle = System.Drawing.Rectangle;
 
 namespace Dalvator
 {
@@ -75,7 +86,7 @@ namespace Dalvator
             this.frameRate = frameRate;
 
             this.loggerFactory = loggerFactory;
-            logger = loggerFactory?.CreateLogger<VideoRecordingCameraWindowVM>() ?? NullLogger.Instance;
+            logger = (ILogger?)loggerFactory?.CreateLogger<VideoRecordingCameraWindowVM>() ?? NullLogger.Instance;
 
             WindowShape = settings.CameraWindowShape;
             OnWindowShapeChanged(WindowShape);
@@ -85,7 +96,7 @@ namespace Dalvator
         private void SwitchWindowShape()
         {
             WindowShape = WindowShape == VideoRecordingCameraWindowShape.Circle
-                ? VideoRecordingCameraWindowShape.Rectangle
+                ? VideoRecordingCameraWindowShape.Tv
                 : VideoRecordingCameraWindowShape.Circle;
         }
 
@@ -329,6 +340,15 @@ namespace Dalvator
         public virtual void Dispose()
         {
             DisposeCameraCapturerAsync();
+        }
+
+        /// <summary>
+        /// Disposing waits for the camera to be released, so it runs off the calling thread.
+        /// </summary>
+        private void DisposeCameraCapturerAsync()
+        {
+            var capturer = cameraCapturer;
+            Task.Run(() => capturer?.Dispose());
         }
 
         partial void OnVideoAreaObservedWidthChanged(double value)

@@ -1,3 +1,6 @@
+using System.Windows.Media;
+using Microsoft.Extensions.DependencyInjection;
+
 namespace Dalvator
 {
     public class VideoRecordingCameraWindowVMDesignFactory : DesignFactory<VideoRecordingCameraWindowVM>

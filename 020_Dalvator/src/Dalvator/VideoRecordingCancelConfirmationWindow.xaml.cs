@@ -7,7 +7,7 @@ using System.Windows.Interop;
 using CommunityToolkit.Mvvm.ComponentModel;
 using Windows.Win32.Foundation;
 
-namespace VelreTix
+namespace Dalvator
 {
     // видна даже при записи видео
     public partial class VideoRecordingCancelConfirmationWindow : Window

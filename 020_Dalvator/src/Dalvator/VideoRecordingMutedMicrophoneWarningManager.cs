@@ -29,7 +29,7 @@ public sealed class VideoRecordingMutedMicrophoneWarningManager
         this.settingsManager = settingsManager;
         this.dispatcher = dispatcher;
         this.selectAudioDevicesVM = selectAudioDevicesVM;
-        this.logger = logger ?? NullLogger.Instance;
+        this.logger = (ILogger?)logger ?? NullLogger.Instance;
 
         settingsManager.SettingsChanged += SettingsManager_SettingsChanged;
         selectAudioDevicesVM.PropertyChanged += SelectAudioDevicesVM_PropertyChanged;

@@ -159,7 +159,7 @@ internal class VideoRecordingSession : BaseDisposable
 
         // Outside the idle and drawing states (while selecting, moving or resizing the frame, or
         // canceling) the toggle is ignored, so a drawing session never opens mid-gesture.
-        if (stateManager!.State != OverlayWindowState.None && !stateManager.State.IsDrawing())
+        if (stateManager!.State != OverlayWindowState.Selected && !stateManager.State.IsDrawing())
             return;
 
         if (drawingSession == null)
@@ -193,7 +193,7 @@ internal class VideoRecordingSession : BaseDisposable
         var contentRect = new Rect(0, 0, overlayWindow.ActualWidth, overlayWindow.ActualHeight);
         // With no visible selection, the whole overlay is the region the message windows avoid.
         var avoidRect = areaSelectionManager!.HasVisibleArea ? areaSelectionManager.GetVisibleArea() : contentRect;
-        var controlWindowRect = controlWindow?.RectFromScreen(overlayWindow, controlWindow.GetPanelScreenRect());
+        var controlWindowRect = controlWindow == null ? (Rect?)null : overlayWindow.RectFromScreen(controlWindow.GetPanelScreenRect());
         var lowDiskSpaceWindowSize = lowDiskSpaceWindow == null ? (Size?)null : new Size(lowDiskSpaceWindow.ActualWidth, lowDiskSpaceWindow.ActualHeight);
         var mutedMicrophoneWindowSize = mutedMicrophoneWindow == null ? (Size?)null : new Size(mutedMicrophoneWindow.ActualWidth, mutedMicrophoneWindow.ActualHeight);
         panelPlacer!.CalculateMessageWindowRects(
@@ -264,7 +264,7 @@ internal class VideoRecordingSession : BaseDisposable
                 // Ctrl+A may arrive before any overlay is selected, so the view model falls back
                 // to the overlay window that raised the event.
                 overlayWindowVM ??= (sender as OverlayWindow)?.DataContext as OverlayWindowVM;
-                if (overlayWindowVM != null && stateManager!.State == OverlayWindowState.None && !stateManager.IsCapturing)
+                if (overlayWindowVM != null && stateManager!.State == OverlayWindowState.Selected && !stateManager.IsCapturing)
                     overlayWindowVM.SelectAllScreenCommand.ExecuteIfCan();
                 return;
             }
@@ -472,7 +472,7 @@ internal class VideoRecordingSession : BaseDisposable
 
         // Panels are placed only when idle, drawing or capturing, never in the middle of a
         // selection gesture.
-        if (stateManager!.State != OverlayWindowState.None && !stateManager.State.IsDrawing() && !stateManager.IsCapturing)
+        if (stateManager!.State != OverlayWindowState.Selected && !stateManager.State.IsDrawing() && !stateManager.IsCapturing)
             return;
 
         bool shouldPlaceControlWindow = controlWindow != null && !controlWindow.IsDragMoving;

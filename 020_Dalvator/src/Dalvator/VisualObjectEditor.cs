@@ -61,7 +61,7 @@ public class VisualObjectEditor
 
         // Choosing any tool other than None makes the overlay interactive. Selection and the
         // object that will take colour and thickness edits are then reset.
-        stateManager.SetState(overlayInteractive ? OverlayWindowState.DrawingToolSelected : OverlayWindowState.None);
+        stateManager.SetState(overlayInteractive ? OverlayWindowState.DrawingToolSelected : OverlayWindowState.Selected);
 
         OverlayWindowVM? selectedOverlayWindowVM = GetSelectedOverlayWindowVM();
         if (drawingWindowVM.SelectedTool == DrawingTool.Blur && selectedOverlayWindowVM != null)
@@ -124,7 +124,7 @@ public class VisualObjectEditor
     {
         if (stateManager.State == OverlayWindowState.DrawingToolSelected)
             RecreateFloatingObjects();
-        else if (stateManager.State == OverlayWindowState.None)
+        else if (stateManager.State == OverlayWindowState.Selected)
             lastAddedVisualObjectVM = null;
     }
 

@@ -291,7 +291,7 @@ public abstract partial class VisualObjectVM : FloatingObjectVM
         return LineThickness;
     }
 
-    private void OnLineThicknessChanged(double oldValue, double newValue)
+    partial void OnLineThicknessChanged(double oldValue, double newValue)
     {
         EffectiveLineThickness = GetEffectiveLineThickness();
 
@@ -312,7 +312,7 @@ public abstract partial class VisualObjectVM : FloatingObjectVM
         }
     }
 
-    private void OnColorChanged(Color oldValue, Color newValue)
+    partial void OnColorChanged(Color oldValue, Color newValue)
     {
         if (selectionManager.SelectedObject == this)
         {

@@ -31,7 +31,7 @@ namespace Dalvator
 
             // The 1x1 image lives only while the warm-up windows are built, and the using block
             // disposes it.
-            using (var image = new SharedMemoryRawImage(new ImageFormat(sourceLogicalSize.Size, PixelFormat.Bgr32)))
+            using (var image = new SharedMemoryRawImage(new ImageFormat(sourceLogicalSize.Size, PixelFormat.BGRX)))
             {
                 var overlayWindow = new OverlayWindow(false);
                 var overlayVM = new OverlayWindowVM(

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace VelreTix
+namespace Dalvator
 {
     public partial class NumberObject : UserControl
     {

@@ -1,30 +1,22 @@
 using System;
-using System.CodeDom.Compiler;
-using System.ComponentModel;
-using System.Diagnostics;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
-using System.Windows.Markup;
 using System.Windows.Media;
 using Windows.Win32;
 using Windows.Win32.Foundation;
 
 namespace Dalvator;
 
-public class VideoRecordingCameraWindow : PanelWindow, IComponentConnector
+public partial class VideoRecordingCameraWindow : PanelWindow
 {
     private HWND hwnd;
 
     private MovingRectangleLimiter movingRectangleLimiter;
 
     private ResizingRectangleLimiter resizingRectangleLimiter;
-
-    internal Grid LoaderParent;
-
-    private bool _contentLoaded;
 
     public VideoRecordingCameraWindow()
     {
@@ -136,70 +128,5 @@ public class VideoRecordingCameraWindow : PanelWindow, IComponentConnector
     private void Window_MouseDown_BorderLeft(object sender, MouseButtonEventArgs e)
     {
         ResizeWindow(sender, e, 1u);
-    }
-
-    [DebuggerNonUserCode]
-    [GeneratedCode("PresentationBuildTasks", "9.0.22.0")]
-    public void InitializeComponent()
-    {
-        if (!_contentLoaded)
-        {
-            _contentLoaded = true;
-            Application.LoadComponent(this, new Uri("/Solvivio;component/wpf/videorecording/videorecordingcamerawindow.xaml", UriKind.Relative));
-        }
-    }
-
-    [DebuggerNonUserCode]
-    [GeneratedCode("PresentationBuildTasks", "9.0.22.0")]
-    internal Delegate _CreateDelegate(Type delegateType, string handler)
-    {
-        return Delegate.CreateDelegate(delegateType, this, handler);
-    }
-
-    [DebuggerNonUserCode]
-    [GeneratedCode("PresentationBuildTasks", "9.0.22.0")]
-    [EditorBrowsable(EditorBrowsableState.Never)]
-    void IComponentConnector.Connect(int connectionId, object target)
-    {
-        switch (connectionId)
-        {
-            case 1:
-                LoaderParent = (Grid)target;
-                LoaderParent.MouseDown += Window_MouseDown_Inside;
-                break;
-            case 2:
-                ((System.Windows.Controls.Image)target).MouseDown += Window_MouseDown_Inside;
-                break;
-            case 3:
-                ((Grid)target).MouseDown += Window_MouseDown_Inside;
-                break;
-            case 4:
-                ((System.Windows.Shapes.Path)target).MouseDown += Window_MouseDown_BorderTopLeft;
-                break;
-            case 5:
-                ((System.Windows.Shapes.Path)target).MouseDown += Window_MouseDown_BorderTop;
-                break;
-            case 6:
-                ((System.Windows.Shapes.Path)target).MouseDown += Window_MouseDown_BorderTopRight;
-                break;
-            case 7:
-                ((System.Windows.Shapes.Path)target).MouseDown += Window_MouseDown_BorderRight;
-                break;
-            case 8:
-                ((System.Windows.Shapes.Path)target).MouseDown += Window_MouseDown_BorderBottomRight;
-                break;
-            case 9:
-                ((System.Windows.Shapes.Path)target).MouseDown += Window_MouseDown_BorderBottom;
-                break;
-            case 10:
-                ((System.Windows.Shapes.Path)target).MouseDown += Window_MouseDown_BorderBottomLeft;
-                break;
-            case 11:
-                ((System.Windows.Shapes.Path)target).MouseDown += Window_MouseDown_BorderLeft;
-                break;
-            default:
-                _contentLoaded = true;
-                break;
-        }
     }
 }

@@ -35,7 +35,7 @@ public class AppUpdateChecker : IHostedService
     
     public AppUpdateChecker(AppInfoProvider appInfoProvider, SettingsManager settingsManager, NotificationService notificationService, IHttpClientFactory httpClientFactory, Dispatcher dispatcher, ILogger<AppUpdateChecker>? logger)
     {
-        this.logger = logger ?? NullLogger.Instance;
+        this.logger = (ILogger?)logger ?? NullLogger.Instance;
         this.appInfoProvider = appInfoProvider;
         this.settings = settingsManager.Settings;
         this.notificationService = notificationService;

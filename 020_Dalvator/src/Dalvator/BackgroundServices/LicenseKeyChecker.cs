@@ -57,7 +57,7 @@ namespace Dalvator.BackgroundServices
 				// checked only on the first pass, once at startup.
 				var shouldCheck =
 					licenseManager.LicenseActivationType == LicenseActivationType.LicenseKey ||
-					(licenseManager.LicenseActivationType == LicenseActivationType.None && !settings.LicenseKey.IsEmpty && firstRun);
+					(licenseManager.LicenseActivationType == LicenseActivationType.Free && !settings.LicenseKey.IsEmpty && firstRun);
 
 				if (!shouldCheck)
 				{

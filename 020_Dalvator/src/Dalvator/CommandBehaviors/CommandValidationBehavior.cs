@@ -23,7 +23,7 @@ public class CommandValidationBehavior<TRequest, TResponse> : IPipelineBehavior<
     {
         // A blocked command returns default for TResponse, so callers get null or zero instead of
         // a result; every other request type always reaches the handler.
-        if (typeof(TRequest).In(typeof(MakeRegionScreenshotCommand), typeof(MakeActiveMonitorScreenshotCommand), typeof(MakeActiveWindowScreenshotCommand), typeof(MakeDesktopScreenshotCommand), typeof(MakeScrollingCaptureCommand), typeof(RecordVideoCommand)) && operationStateProvider.CurrentOperation != Operation.None)
+        if (typeof(TRequest).In(typeof(MakeRegionScreenshotCommand), typeof(MakeActiveMonitorScreenshotCommand), typeof(MakeActiveWindowScreenshotCommand), typeof(MakeDesktopScreenshotCommand), typeof(MakeScrollingCaptureCommand), typeof(RecordVideoCommand)) && operationStateProvider.CurrentOperation != OperationType.None)
             return default;
 
         var response = await next();

@@ -54,7 +54,7 @@ namespace Dalvator.Commands
             // string means the server found no text.
             string? recognizedText = null;
 
-            using (var session = progressWindowService.TryShow(Properties.Resources.Progress_RecognizingText, recognizeTextConsentGranted: !settings.SilentMode))
+            using (var session = progressWindowService.TryShow(Properties.Resources.Progress_RecognizingText, showUi: !settings.SilentMode))
             {
                 string? newFilePath = null;
 

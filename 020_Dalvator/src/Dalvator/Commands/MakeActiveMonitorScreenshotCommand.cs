@@ -14,11 +14,11 @@ using Windows.Win32.Foundation;
 
 namespace Dalvator.Commands
 {
-    public class MakeActiveMonitorScreenshotCommand : IRequest
+    public class MakeActiveMonitorScreenshotCommand : IRequest<Unit>
     {
     }
 
-    public class MakeActiveMonitorScreenshotCommandHandler : MakeScreenshotCommandHandler, IRequestHandler<MakeActiveMonitorScreenshotCommand>
+    public class MakeActiveMonitorScreenshotCommandHandler : MakeScreenshotCommandHandler, IRequestHandler<MakeActiveMonitorScreenshotCommand, Unit>
     {
         public MakeActiveMonitorScreenshotCommandHandler(
             ScreenshotCapturer screenshotCapturer,
@@ -73,7 +73,7 @@ namespace Dalvator.Commands
 
                 // Frame buffer sized to the whole monitor at 32 bits per pixel, shared by name
                 // with the capturer and freed after the editing step.
-                using (var image = new SharedMemoryRawImage(new ImageFormat(captureArea.Size, PixelFormat.Bgr32)))
+                using (var image = new SharedMemoryRawImage(new ImageFormat(captureArea.Size, PixelFormat.BGRX)))
                 {
                     await screenshotCapturer.CaptureAsync(monitor.MonitorName, captureArea, image.SharedMemoryName, settings.DrawCursorOnScreenshot, VideoModuleContract.ScreenCaptureApi.Auto);
 

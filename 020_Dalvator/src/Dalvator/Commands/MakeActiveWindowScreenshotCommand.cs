@@ -17,11 +17,11 @@ using Windows.Win32.Graphics.Dwm;
 
 namespace Dalvator.Commands
 {
-    public class MakeActiveWindowScreenshotCommand : IRequest
+    public class MakeActiveWindowScreenshotCommand : IRequest<Unit>
     {
     }
 
-    public class MakeActiveWindowScreenshotCommandHandler : MakeScreenshotCommandHandler, IRequestHandler<MakeActiveWindowScreenshotCommand>
+    public class MakeActiveWindowScreenshotCommandHandler : MakeScreenshotCommandHandler, IRequestHandler<MakeActiveWindowScreenshotCommand, Unit>
     {
         public MakeActiveWindowScreenshotCommandHandler(
             ScreenshotCapturer screenshotCapturer,
@@ -105,7 +105,7 @@ namespace Dalvator.Commands
                 // the clipped area.
                 captureArea.Intersect(monitor);
 
-                using (var image = new SharedMemoryRawImage(new ImageFormat(captureArea.Size, PixelFormat.Bgr32)))
+                using (var image = new SharedMemoryRawImage(new ImageFormat(captureArea.Size, PixelFormat.BGRX)))
                 {
                     // An empty monitor name is passed when the area is not tied to one monitor.
                     await screenshotCapturer.CaptureAsync(monitors.Count == 1 ? monitors[0].MonitorName : "", captureArea, image.SharedMemoryName, settings.DrawCursorOnScreenshot, VideoModuleContract.ScreenCaptureApi.Auto);

@@ -11,14 +11,14 @@ using System.Threading.Tasks;
 
 namespace Dalvator.Commands
 {
-    public class MakeDesktopScreenshotCommand : IRequest
+    public class MakeDesktopScreenshotCommand : IRequest<Unit>
     {
     }
 
     /// <summary>
     /// Captures the whole virtual screen, covering every monitor in a single image.
     /// </summary>
-    public class MakeDesktopScreenshotCommandHandler : MakeScreenshotCommandHandler, IRequestHandler<MakeDesktopScreenshotCommand>
+    public class MakeDesktopScreenshotCommandHandler : MakeScreenshotCommandHandler, IRequestHandler<MakeDesktopScreenshotCommand, Unit>
     {
         public MakeDesktopScreenshotCommandHandler(
             ScreenshotCapturer screenshotCapturer,
@@ -66,7 +66,7 @@ namespace Dalvator.Commands
                 // the primary one.
                 var captureArea = VirtualScreen.GetRectangle();
 
-                using (var image = new SharedMemoryRawImage(new ImageFormat(captureArea.Size, PixelFormat.Bgr32)))
+                using (var image = new SharedMemoryRawImage(new ImageFormat(captureArea.Size, PixelFormat.BGRX)))
                 {
                     // An empty monitor name is passed because the area spans all monitors.
                     await screenshotCapturer.CaptureAsync("", captureArea, image.SharedMemoryName, settings.DrawCursorOnScreenshot, VideoModuleContract.ScreenCaptureApi.Auto);

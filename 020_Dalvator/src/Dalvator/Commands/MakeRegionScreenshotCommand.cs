@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace Dalvator.Commands
 {
-    public class MakeRegionScreenshotCommand : IRequest
+    public class MakeRegionScreenshotCommand : IRequest<Unit>
     {
         public CommandInvokeType CommandInvokeType { get; }
         /// <summary>
@@ -21,7 +21,7 @@ namespace Dalvator.Commands
         }
     }
 
-    public class MakeRegionScreenshotCommandHandler : MakeScreenshotCommandHandler, IRequestHandler<MakeRegionScreenshotCommand>
+    public class MakeRegionScreenshotCommandHandler : MakeScreenshotCommandHandler, IRequestHandler<MakeRegionScreenshotCommand, Unit>
     {
         private readonly ScreenshotEditingWindowManager screenshotEditingWindowManager;
 

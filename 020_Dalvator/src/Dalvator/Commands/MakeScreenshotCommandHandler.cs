@@ -1,7 +1,6 @@
 using AudioVideoCore;
 using Common;
 using Dalvator.BackgroundServices;
-using Dalvator.Business;
 using Dalvator.Common;
 using Dalvator.Properties;
 using MediatR;
@@ -257,7 +256,7 @@ public abstract class MakeScreenshotCommandHandler
                 image.Format.Width,
                 image.Format.Height,
                 image.Stride[0],
-                PixelFormat.Format32bppArgb,
+                System.Drawing.Imaging.PixelFormat.Format32bppArgb,
                 new IntPtr(imageDataHandle.Pointer));
 
             // The extension is lowercased, so ".PNG" also matches. Any other extension throws

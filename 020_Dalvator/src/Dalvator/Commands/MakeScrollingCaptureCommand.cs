@@ -1,5 +1,4 @@
 using Dalvator.BackgroundServices;
-using Dalvator.Business;
 using Dalvator.Common;
 using Dalvator.Properties;
 using MediatR;

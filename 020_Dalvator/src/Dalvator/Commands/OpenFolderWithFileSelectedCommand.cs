@@ -11,7 +11,7 @@ namespace Dalvator.Commands
     /// <summary>
     /// Path must not be null; a path to a missing file is accepted but ignored by the handler.
     /// </summary>
-    public class OpenFolderWithFileSelectedCommand : IRequest
+    public class OpenFolderWithFileSelectedCommand : IRequest<Unit>
     {
         public string Path { get; }
 
@@ -21,7 +21,7 @@ namespace Dalvator.Commands
         }
     }
 
-    public class OpenFolderWithFileSelectedCommandHandler : IRequestHandler<OpenFolderWithFileSelectedCommand>
+    public class OpenFolderWithFileSelectedCommandHandler : IRequestHandler<OpenFolderWithFileSelectedCommand, Unit>
     {
         private readonly ILogger logger;
 

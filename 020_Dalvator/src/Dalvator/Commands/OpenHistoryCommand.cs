@@ -6,11 +6,11 @@ using Dalvator.Properties;
 
 namespace Dalvator.Commands
 {
-    public class OpenHistoryCommand : IRequest
+    public class OpenHistoryCommand : IRequest<Unit>
     {
     }
 
-    public class OpenHistoryCommandHandler : IRequestHandler<OpenHistoryCommand>
+    public class OpenHistoryCommandHandler : IRequestHandler<OpenHistoryCommand, Unit>
     {
         private readonly AppInfoProvider appInfoProvider;
         private readonly IMediator mediator;

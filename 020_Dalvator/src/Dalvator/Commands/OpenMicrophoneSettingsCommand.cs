@@ -10,11 +10,11 @@ namespace Dalvator.Commands
     /// <summary>
     /// Opens the Windows microphone privacy page via the ms-settings URI scheme.
     /// </summary>
-    public class OpenMicrophoneSettingsCommand : IRequest
+    public class OpenMicrophoneSettingsCommand : IRequest<Unit>
     {
     }
 
-    public class OpenMicrophoneSettingsCommandHandler : IRequestHandler<OpenMicrophoneSettingsCommand>
+    public class OpenMicrophoneSettingsCommandHandler : IRequestHandler<OpenMicrophoneSettingsCommand, Unit>
     {
         private readonly ILogger logger;
 

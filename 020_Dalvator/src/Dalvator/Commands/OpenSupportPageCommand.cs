@@ -5,11 +5,11 @@ using Dalvator.Properties;
 
 namespace Dalvator.Commands
 {
-    public class OpenSupportPageCommand : IRequest
+    public class OpenSupportPageCommand : IRequest<Unit>
     {
     }
 
-    public class OpenSupportPageCommandHandler : IRequestHandler<OpenSupportPageCommand>
+    public class OpenSupportPageCommandHandler : IRequestHandler<OpenSupportPageCommand, Unit>
     {
         private readonly IMediator mediator;
         private readonly AppInfoProvider appInfoProvider;

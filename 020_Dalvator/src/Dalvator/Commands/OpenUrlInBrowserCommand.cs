@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace Dalvator.Commands
 {
-    public class OpenUrlInBrowserCommand : IRequest
+    public class OpenUrlInBrowserCommand : IRequest<Unit>
     {
         public string Url { get; }
 
@@ -25,7 +25,7 @@ namespace Dalvator.Commands
         }
     }
 
-    public class OpenUrlInBrowserCommandHandler : IRequestHandler<OpenUrlInBrowserCommand>
+    public class OpenUrlInBrowserCommandHandler : IRequestHandler<OpenUrlInBrowserCommand, Unit>
     {
         private readonly ILogger logger;
 

@@ -2,7 +2,6 @@ using Dalvator.BackgroundServices;
 using Dalvator.Common;
 using MediatR;
 using Microsoft.Extensions.Logging;
-using static Dalvator.Common.PublicHelpers;
 
 namespace Dalvator.Commands;
 

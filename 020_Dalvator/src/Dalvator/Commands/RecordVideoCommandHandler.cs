@@ -12,7 +12,6 @@ using AudioDevices;
 using CameraCapture;
 using Common;
 using Dalvator.BackgroundServices;
-using Dalvator.BackgroundServices.History;
 using Dalvator.Common;
 using Dalvator.Properties;
 using Dalvator.Services.Progress;
@@ -336,7 +335,7 @@ public class RecordVideoCommandHandler : IRequestHandler<RecordVideoCommand, Uni
                                 {
                                     uploadProgressSession = progressWindowService.TryShow(
                                         Resources.Progress_UploadingVideoToCloud,
-                                        true, cancellationToken: cts.Token);
+                                        true, externalToken: cts.Token);
                                 }
                                 
                                 fileUrl = await videoFileUploader.GetFileUrlAsync(uploadProgressSession?.Token ?? cts.Token);
@@ -522,8 +521,8 @@ public class RecordVideoCommandHandler : IRequestHandler<RecordVideoCommand, Uni
     private ScreenCaptureApi GetScreenCaptureApi()
     {
         return WgcSupportChecker.IsMouseHidingSupported()
-            ? ScreenCaptureApi.Wgc
-            : ScreenCaptureApi.BitBlt;
+            ? ScreenCaptureApi.WGC
+            : ScreenCaptureApi.DDA;
     }
 
     /// <summary>
@@ -580,9 +579,9 @@ public class RecordVideoCommandHandler : IRequestHandler<RecordVideoCommand, Uni
 
     private string GetVideoFileSavePath(string localFileName)
     {
-        // Clipboard mode writes to a new temporary file named by a GUID, so each recording gets
+        // Cloud mode writes to a new temporary file named by a GUID, so each recording gets
         // its own path.
-        return settings.VideoSaveType == VideoSaveType.Clipboard
+        return settings.VideoSaveType == VideoSaveType.Cloud
             ? Path.GetTempPath() + Guid.NewGuid() + Path.GetExtension(localFileName)
             : Path.Combine(settings.VideoSavePath, localFileName);
     }

@@ -1,4 +1,3 @@
-using Dalvator.Business;
 using MediatR;
 using System.Threading;
 using System.Threading.Tasks;

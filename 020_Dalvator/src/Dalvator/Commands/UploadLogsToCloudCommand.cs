@@ -1,5 +1,4 @@
 using Common;
-using Dalvator.Business;
 using Dalvator.Common;
 using Dalvator.Properties;
 using MediatR;

@@ -7,7 +7,7 @@ namespace Dalvator.Common
         /// <summary>
         /// Appends with "&amp;", keeping existing parameters; duplicate keys are not merged.
         /// </summary>
-        public static string AddQueryString(string url, string queryString)
+        public static string AddQueryString(this string url, string? queryString)
         {
             if (string.IsNullOrEmpty(queryString))
             {

@@ -1,6 +1,6 @@
 using System;
 
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon.Core;
 
 using MediatR;
 
@@ -20,9 +20,9 @@ namespace Dalvator.Notifications
         /// </summary>
         public Action<NotificationOptions> OptionsBuilder { get; }
 
-        public BalloonIcon Icon { get; }
+        public NotificationIcon Icon { get; }
 
-        public ShowNotification(string text, Action<NotificationOptions> optionsBuilder, BalloonIcon icon)
+        public ShowNotification(string text, Action<NotificationOptions> optionsBuilder, NotificationIcon icon)
         {
             Text = text;
             OptionsBuilder = optionsBuilder;

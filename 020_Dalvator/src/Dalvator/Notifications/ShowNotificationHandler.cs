@@ -6,7 +6,7 @@ using System.Windows.Threading;
 
 using Common;
 
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon.Core;
 
 using MediatR;
 
@@ -103,7 +103,7 @@ namespace Dalvator.Notifications
                 // The click action is stored on the icon's Tag; null clears any action left from a
                 // previous balloon.
                 notifyIcon.Tag = command != null ? (Action)(() => mediator.Send(command)) : null;
-                this.notifyIcon.ShowBalloonTip("", notification.Text, notification.Icon);
+                this.notifyIcon.ShowNotification("", notification.Text, notification.Icon);
                 return currentNotificationCompletionSource.Task;
             }
             catch

@@ -2,7 +2,6 @@ using System;
 using System.Configuration;
 using System.Net;
 using System.Net.Http;
-using Dalvator.Misc;
 using Dalvator.Properties;
 
 namespace Dalvator.SkrApi

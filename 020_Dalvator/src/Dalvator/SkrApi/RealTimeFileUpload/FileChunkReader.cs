@@ -9,7 +9,7 @@ using Nito.AsyncEx;
 
 namespace Dalvator.SkrApi.RealTimeFileUpload
 {
-    internal class FileChunkReader : Common.BaseDisposable
+    internal class FileChunkReader : global::Common.BaseDisposable
     {
         public const int DefaultChunkSize = 512 * 1024;
 
@@ -28,7 +28,7 @@ namespace Dalvator.SkrApi.RealTimeFileUpload
         /// </summary>
         public FileChunkReader(ILogger<FileChunkReader>? logger, string filePath, int chunkSize = DefaultChunkSize)
         {
-            this.logger = logger ?? NullLogger.Instance;
+            this.logger = (ILogger?)logger ?? NullLogger.Instance;
 
             if (chunkSize <= 0)
             {

@@ -29,7 +29,7 @@ namespace Dalvator.SkrApi.RealTimeFileUpload
         public FileChunkUploader(
             HttpClient httpClient, ILogger<FileChunkUploader>? logger, string appId, string fileName, string windowTitle)
         {
-            this.logger = logger ?? NullLogger.Instance;
+            this.logger = (ILogger?)logger ?? NullLogger.Instance;
             this.httpClient = httpClient ?? throw new ArgumentNullException(nameof(httpClient));
             this.appId = appId ?? throw new ArgumentNullException(nameof(appId));
             this.fileName = fileName ?? throw new ArgumentNullException(nameof(fileName));

@@ -1,4 +1,4 @@
-namespace VelreTix.SkrApi
+namespace Dalvator.SkrApi
 {
     /// <summary>
     /// Result codes of a license key check
