@@ -9,6 +9,7 @@ using Windows.Win32.System.Com;
 using Windows.Win32.System.Memory;
 using Windows.Win32.System.SystemInformation;
 using Windows.Win32.UI.Accessibility;
+using Windows.Win32.UI.Input.KeyboardAndMouse;
 using Windows.Win32.UI.WindowsAndMessaging;
 using Point = System.Drawing.Point;
 
@@ -19,6 +20,14 @@ internal static unsafe partial class PInvoke
     internal const uint BI_RGB = 0U;
     internal const byte AC_SRC_OVER = 0;
     internal const byte AC_SRC_ALPHA = 1;
+    internal const uint WMSZ_LEFT = 1U;
+    internal const uint WMSZ_RIGHT = 2U;
+    internal const uint WMSZ_TOP = 3U;
+    internal const uint WMSZ_TOPLEFT = 4U;
+    internal const uint WMSZ_TOPRIGHT = 5U;
+    internal const uint WMSZ_BOTTOM = 6U;
+    internal const uint WMSZ_BOTTOMLEFT = 7U;
+    internal const uint WMSZ_BOTTOMRIGHT = 8U;
 
     internal static HRESULT HRESULT_FROM_WIN32(WIN32_ERROR error) => (HRESULT)(error == 0 ? 0U : ((uint)error & 0xFFFF) | 0x80070000);
 
@@ -90,6 +99,9 @@ internal static unsafe partial class PInvoke
 
     [DllImport("USER32.dll", ExactSpelling = true)]
     internal static extern short GetAsyncKeyState(int vKey);
+
+    [DllImport("USER32.dll", ExactSpelling = true, SetLastError = true)]
+    internal static extern uint SendInput(uint cInputs, INPUT* pInputs, int cbSize);
 
     [DllImport("USER32.dll", ExactSpelling = true)]
     internal static extern HMONITOR MonitorFromPoint(Point pt, MONITOR_FROM_FLAGS dwFlags);

@@ -1,8 +1,8 @@
 using System;
 using Microsoft.Extensions.DependencyInjection;
-using VelreTix.Properties;
+using Dalvator.Properties;
 
-namespace VelreTix;
+namespace Dalvator;
 
 public sealed class LicenseKeyWindowVMDesignFactory : DesignFactory<LicenseKeyWindowVM>
 {

@@ -4,7 +4,7 @@ using System.Windows.Media;
 using Common;
 using CommunityToolkit.Mvvm.ComponentModel;
 
-namespace VelreTix
+namespace Dalvator
 {
     public partial class NumberObjectVM : VisualObjectVM
     {
@@ -49,6 +49,8 @@ namespace VelreTix
             }
         }
 
+        public override void RescaleCoordinates(double factor) => Center = Center.Scale(factor);
+
         protected override void StartDraw(Point mousePosition) => Center = mousePosition;
 
         protected override void StartMove(Point mousePosition)
@@ -78,7 +80,9 @@ namespace VelreTix
                     {
                         obj.Center = state.point;
                         obj.SetZIndex(state.zIndex);
-                    }));
+                    },
+                    mergeEnabled: false,
+                    static (state, factor) => (state.point.Scale(factor), state.zIndex)));
             }
         }
 

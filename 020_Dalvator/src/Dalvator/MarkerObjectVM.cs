@@ -1,11 +1,11 @@
 using System.Windows.Media;
 
-namespace VelreTix
+namespace Dalvator
 {
     /// <summary>
     /// Highlighter stroke: a pencil stroke drawn with a wider line.
     /// </summary>
-    public class MarkerObjectVM : PensilObjectVM
+    public class MarkerObjectVM : PencilObjectVM
     {
         public MarkerObjectVM(OverlayWindowVM overlayWindowVM, OverlayWindowStateManager stateManager, SelectionManager selectionManager, UndoManager undoManager, double lineThickness, Color color)
             : base(overlayWindowVM, stateManager, selectionManager, undoManager, lineThickness, color) { }
