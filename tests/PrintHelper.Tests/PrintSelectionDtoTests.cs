@@ -1,28 +1,29 @@
 using System.IO;
-using System.Xml.Linq;
+using System.Xml;
 using System.Xml.Serialization;
-using PrintHelper;
 using Xunit;
 
 namespace PrintHelper.Tests
 {
     public class PrintSelectionDtoTests
     {
-        // The main program's PrintSelectionDto (020) reads root PrintSelectionDto with these three elements.
+        // The helper writes its DTO as UTF-8 XML without a byte order mark and ends it with a NUL
+        // byte; the main program reads its own PrintSelectionDto from the bytes before the NUL.
         [Fact]
-        public void Serialises_to_the_shape_the_main_program_reads()
+        public void ReplyWrittenByTheHelperIsReadBackByTheMainProgram()
         {
-            var dto = new PrintSelectionDto { PrinterName = @"\\srv\Laser", PrintTicketXml = "<psf:PrintTicket a=\"1\"/>", Error = "boom" };
+            var sent = new PrintSelectionDto { PrinterName = @"\\srv\Laser", PrintTicketXml = "<psf:PrintTicket a=\"1\"/>", Error = "boom" };
             var stream = new MemoryStream();
-            new XmlSerializer(typeof(PrintSelectionDto)).Serialize(stream, dto);
-            stream.Position = 0;
+            using (var writer = XmlWriter.Create(stream, new XmlWriterSettings { Encoding = new System.Text.UTF8Encoding(false) }))
+                new XmlSerializer(typeof(PrintSelectionDto)).Serialize(writer, sent);
+            stream.WriteByte(0);
+            byte[] bytes = stream.ToArray();
 
-            var root = XDocument.Load(stream).Root!;
+            int nulIndex = System.Array.IndexOf(bytes, (byte)0);
+            using var reader = XmlReader.Create(new MemoryStream(bytes, 0, nulIndex));
+            var received = (Dalvator.PrintSelectionDto)new XmlSerializer(typeof(Dalvator.PrintSelectionDto)).Deserialize(reader)!;
 
-            Assert.Equal("PrintSelectionDto", root.Name.LocalName);
-            Assert.Equal(dto.PrinterName, (string?)root.Element("PrinterName"));
-            Assert.Equal(dto.PrintTicketXml, (string?)root.Element("PrintTicketXml"));
-            Assert.Equal(dto.Error, (string?)root.Element("Error"));
+            Assert.Equal((sent.PrinterName, sent.PrintTicketXml, sent.Error), (received.PrinterName, received.PrintTicketXml, received.Error));
         }
     }
 }
