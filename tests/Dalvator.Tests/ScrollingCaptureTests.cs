@@ -1,6 +1,5 @@
 using System;
-using System.Reflection;
-using System.Runtime.CompilerServices;
+using System.IO;
 using System.Runtime.InteropServices;
 using AudioVideoCore;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -51,6 +50,8 @@ public class ScrollingCaptureTests
             service.OnScrollingCaptureSucceeded();
         }
         Assert.False(service.CanCreateScrollingCapture());
+        // The count was saved: after a restart the limit still holds.
+        Assert.False(new ScrollingCaptureAvailabilityService(new License(false), NewTrialStateManager()).CanCreateScrollingCapture());
     }
 
     [Fact]
@@ -88,14 +89,12 @@ public class ScrollingCaptureTests
     private static RawImage Raw(byte[] pixels, int height) =>
         new(new ImageFormat(Width, height, PixelFormat.BGRA), new[] { new Memory<byte>(pixels) }, new[] { Width * 4 });
 
-    // The trial state kept in memory only, off the AppData, registry and credential stores.
-    private static TrialStateManager NewTrialStateManager()
-    {
-        var storage = (TrialStateStorage)RuntimeHelpers.GetUninitializedObject(typeof(TrialStateStorage));
-        typeof(TrialStateStorage).GetField("stores", BindingFlags.NonPublic | BindingFlags.Instance)!
-            .SetValue(storage, Array.Empty<ITrialStateStore>());
-        return new TrialStateManager(storage);
-    }
+    // The program's own trial state storage; its AppData store lands in a per-user data folder of
+    // the tests' own (the registry and credential stores are Windows-only and fail silently here).
+    static ScrollingCaptureTests() =>
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
+
+    private static TrialStateManager NewTrialStateManager() => new(new TrialStateStorage());
 
     private sealed class License(bool isPro) : ILicenseStatusProvider
     {

@@ -127,7 +127,7 @@ namespace ScreenCaptureDda
             if (error == HRESULT.DXGI_ERROR_UNSUPPORTED)
             {
                 this.logger.LogWarning($"{nameof(IDXGIOutput1)}.{nameof(IDXGIOutput1.DuplicateOutput)}(): Unsupported");
-                throw new ErrorCodeException(ErrorCode.DuplicateOutputUnsupported, new DirectXException($"{nameof(IDXGIOutput1)}.{nameof(IDXGIOutput1.DuplicateOutput)}()", Marshal.GetExceptionForHR(error)));
+                throw new ErrorCodeException(ErrorCode.VideoAdapterError, new DirectXException($"{nameof(IDXGIOutput1)}.{nameof(IDXGIOutput1.DuplicateOutput)}()", Marshal.GetExceptionForHR(error)));
             }
 
             error.ThrowOnFailure($"{nameof(IDXGIOutput1)}.{nameof(IDXGIOutput1.DuplicateOutput)}()");

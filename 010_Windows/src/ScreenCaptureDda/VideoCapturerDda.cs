@@ -128,10 +128,11 @@ namespace ScreenCaptureDda
             if (hr == HRESULT.DXGI_ERROR_UNSUPPORTED)
             {
                 logger.LogWarning("IDXGIOutput1.DuplicateOutput(): Unsupported");
-                // Unsupported is not retried; it is reported as DuplicateOutputUnsupported so callers
-                // can tell it apart from other DirectX failures.
+                // Unsupported is not retried here. Duplication fails this way when the process runs
+                // on another adapter than the output's, so it is reported as VideoAdapterError, on
+                // which the app restarts the module on the next adapter.
                 throw new ErrorCodeException(
-                    ErrorCode.DuplicateOutputUnsupported,
+                    ErrorCode.VideoAdapterError,
                     new DirectXException("IDXGIOutput1.DuplicateOutput()", Marshal.GetExceptionForHR(hr)));
             }
             else if (hr == HRESULT.E_ACCESSDENIED)

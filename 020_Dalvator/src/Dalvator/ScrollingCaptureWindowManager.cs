@@ -178,13 +178,13 @@ public class ScrollingCaptureWindowManager
         switch (stateManager.State)
         {
             case OverlayWindowState.Selecting:
+                HideStartPanel();
+                break;
+            case OverlayWindowState.Selected:
                 if (areaSelectionManager.HasArea)
                 {
                     ShowStartPanel(overlayWindowManager.GetContext(areaSelectionManager.Owner!)!);
                 }
-                break;
-            case OverlayWindowState.Selected:
-                HideStartPanel();
                 break;
             case OverlayWindowState.Canceled:
                 PerformAction(ScreenshotEditingAction.Close);
@@ -205,10 +205,10 @@ public class ScrollingCaptureWindowManager
     {
         if (IsClosing) return;
 
-        // A right click while selecting discards the current area and leaves the Selected state,
-        // instead of cancelling the whole overlay.
+        // A right click on a selected area discards it and returns to the Selected state with no
+        // area, instead of cancelling the whole overlay.
         var context = overlayWindowManager.GetSelectedContext()?.OverlayWindowVM;
-        if (context != null && stateManager.State == OverlayWindowState.Selecting && !stateManager.IsCapturing)
+        if (context != null && stateManager.State == OverlayWindowState.Selected && !stateManager.IsCapturing)
         {
             stateManager.SetState(OverlayWindowState.Selecting, context);
             areaSelectionManager.Clear();
@@ -245,7 +245,7 @@ public class ScrollingCaptureWindowManager
                     // With no selected context yet, Ctrl+A uses the overlay window that received
                     // the key.
                     context ??= (sender as OverlayWindow)?.DataContext as OverlayWindowVM;
-                    if (context != null && stateManager.State == OverlayWindowState.Selecting &&
+                    if (context != null && stateManager.State == OverlayWindowState.Selected &&
                         !stateManager.IsCapturing)
                     {
                         context.SelectAllScreenCommand.ExecuteIfCan();
@@ -265,7 +265,7 @@ public class ScrollingCaptureWindowManager
         // UploadToCloud, if it did not consume it.
         if (context.ProcessKey(e.Key, e.KeyboardDevice.Modifiers)) return;
 
-        if (stateManager.State == OverlayWindowState.Selecting &&
+        if (stateManager.State == OverlayWindowState.Selected &&
             !stateManager.IsCapturing &&
             e.Key == Key.Return &&
             e.KeyboardDevice.Modifiers == ModifierKeys.None)

@@ -103,6 +103,12 @@ public partial class SettingsWindowVM : LocalizableObservableObject
     [ObservableProperty]
     private bool isPro;
 
+    /// <summary>
+    /// Free, licence key or subscription, for the About and Buy Pro tabs.
+    /// </summary>
+    [ObservableProperty]
+    private LicenseActivationType licenseActivationType;
+
     [ObservableProperty]
     private bool isJpegSelected;
 
@@ -240,6 +246,7 @@ public partial class SettingsWindowVM : LocalizableObservableObject
     private void UpdateProperties()
     {
         IsPro = licenseManager.IsPro;
+        LicenseActivationType = licenseManager.LicenseActivationType;
         // The title is rebuilt on every settings or licence change, so the Pro suffix appears or
         // disappears without reopening the window; Version is set once in the constructor and does
         // not change.

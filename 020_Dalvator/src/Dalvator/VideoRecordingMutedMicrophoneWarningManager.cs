@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Threading;
 using Common;
+using MediatR;
 using AudioDevices;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -12,6 +13,7 @@ public sealed class VideoRecordingMutedMicrophoneWarningManager
     private readonly SettingsManager settingsManager;
     private readonly Dispatcher dispatcher;
     private readonly SelectAudioDevicesVM selectAudioDevicesVM;
+    private readonly IMediator mediator;
     private readonly ILogger logger;
     private readonly SpeechActivityMonitor speechActivityMonitor = new();
 
@@ -24,11 +26,12 @@ public sealed class VideoRecordingMutedMicrophoneWarningManager
 
     public event EventHandler WindowPlacementRequested;
 
-    public VideoRecordingMutedMicrophoneWarningManager(SettingsManager settingsManager, Dispatcher dispatcher, SelectAudioDevicesVM selectAudioDevicesVM, ILogger<VideoRecordingMutedMicrophoneWarningManager> logger = null)
+    public VideoRecordingMutedMicrophoneWarningManager(SettingsManager settingsManager, Dispatcher dispatcher, SelectAudioDevicesVM selectAudioDevicesVM, IMediator mediator, ILogger<VideoRecordingMutedMicrophoneWarningManager> logger = null)
     {
         this.settingsManager = settingsManager;
         this.dispatcher = dispatcher;
         this.selectAudioDevicesVM = selectAudioDevicesVM;
+        this.mediator = mediator;
         this.logger = (ILogger?)logger ?? NullLogger.Instance;
 
         settingsManager.SettingsChanged += SettingsManager_SettingsChanged;
@@ -105,7 +108,7 @@ public sealed class VideoRecordingMutedMicrophoneWarningManager
     private void ShowWindow()
     {
         logger.LogInformation("Showing muted microphone warning");
-        var vm = new VideoRecordingMutedMicrophoneWindowVM(selectAudioDevicesVM);
+        var vm = new VideoRecordingMutedMicrophoneWindowVM(selectAudioDevicesVM, mediator);
         vm.CloseRequested += WindowVM_CloseRequested;
         window = new VideoRecordingMutedMicrophoneWindow();
         window.DataContext = vm;

@@ -3,6 +3,8 @@ using System.Diagnostics.CodeAnalysis;
 using Common;
 using AudioDevices;
 using CommunityToolkit.Mvvm.Input;
+using Dalvator.Commands;
+using MediatR;
 
 namespace Dalvator;
 
@@ -21,13 +23,22 @@ public partial class VideoRecordingMutedMicrophoneWindow : PanelWindow
 
 public partial class VideoRecordingMutedMicrophoneWindowVM : LocalizableObservableObject
 {
+    private readonly IMediator mediator;
+
     public SelectAudioDevicesVM SelectAudioDevicesVM { get; }
 
     public event EventHandler CloseRequested;
 
-    public VideoRecordingMutedMicrophoneWindowVM(SelectAudioDevicesVM selectAudioDevicesVM)
+    public VideoRecordingMutedMicrophoneWindowVM(SelectAudioDevicesVM selectAudioDevicesVM, IMediator mediator)
     {
         this.SelectAudioDevicesVM = selectAudioDevicesVM ?? throw new ArgumentNullException(nameof(selectAudioDevicesVM));
+        this.mediator = mediator;
+    }
+
+    [RelayCommand]
+    private System.Threading.Tasks.Task OpenMicrophoneSettings()
+    {
+        return mediator.Send(new OpenMicrophoneSettingsCommand());
     }
 
     [RelayCommand]

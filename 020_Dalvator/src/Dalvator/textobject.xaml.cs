@@ -21,11 +21,13 @@ namespace Dalvator
 
         /// <summary>
         /// Pushes the typed text to the view model when focus leaves, so OnTextChanged, with its
-        /// undo entry or removal, runs once per edit rather than per keystroke.
+        /// undo entry or removal, runs once per edit rather than per keystroke; the edit ends
+        /// after that, so EndEdit sees the text.
         /// </summary>
         private void TextBox_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
             (sender as TextBox)?.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
+            (DataContext as TextObjectVM)?.EndEditCommand.Execute(null);
         }
     }
 }

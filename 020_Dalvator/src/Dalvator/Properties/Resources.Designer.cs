@@ -1627,6 +1627,12 @@ namespace Dalvator.Properties {
             }
         }
 
+        public static string VideoRecording_MutedMicrophone_OpenSettingsText {
+            get {
+                return ResourceManager.GetString("VideoRecording_MutedMicrophone_OpenSettingsText", resourceCulture);
+            }
+        }
+
         public static string VideoRecording_MutedMicrophone_WarningText {
             get {
                 return ResourceManager.GetString("VideoRecording_MutedMicrophone_WarningText", resourceCulture);
