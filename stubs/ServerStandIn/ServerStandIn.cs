@@ -3,7 +3,8 @@
 // them back at /s/<id>, hands out unique file ids, joins chunked video uploads and answers their MD5,
 // counts the bytes it holds against a quota limit (507 past it), serves the update and licence-info
 // files from <data>/windows (filled from the samples beside it), always refuses licence keys, knows no
-// signed-in user, and accepts statistics and text recognition without doing anything with them.
+// signed-in user, keeps posted diagnostic logs under <data>/logs, and reads the text of posted images with
+// RapidOcrNet (its bundled PP-OCRv5 latin models).
 // Start: ServerStandIn [port = 5080] [data folder = ServerStandInData] [quota limit in bytes = 1 GiB]
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -15,6 +16,8 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using RapidOcrNet;
+using SkiaSharp;
 
 namespace ServerStandIn;
 
@@ -24,6 +27,7 @@ public sealed class StandInServer : IAsyncDisposable
     private readonly string data, files, chunks, cdn;
     private readonly long quotaLimit;
     private readonly ConcurrentDictionary<string, Session> sessions = new();
+    private readonly Lazy<RapidOcr> ocr = new(LoadOcr);
 
     /// <summary>The address it listens on, e.g. http://127.0.0.1:5080 (port 0 at start picks a free one).</summary>
     public Uri BaseAddress => new(app.Urls.First());
@@ -87,8 +91,9 @@ public sealed class StandInServer : IAsyncDisposable
         });
         app.MapGet("/api/app/v1/check-file-uploaded-ok", (string fileId) =>
             Directory.Exists(Path.Combine(files, fileId)) && Directory.EnumerateFiles(Path.Combine(files, fileId)).Any() ? Results.Ok() : Results.NotFound());
+        // Also at /s/<uid>.<extension>, the direct link.
         app.MapGet("/s/{uid}", (string uid) =>
-            Send(Directory.EnumerateDirectories(files, uid, SearchOption.AllDirectories).SelectMany(Directory.EnumerateFiles).FirstOrDefault()));
+            Send(Directory.EnumerateDirectories(files, Path.GetFileNameWithoutExtension(uid), SearchOption.AllDirectories).SelectMany(Directory.EnumerateFiles).FirstOrDefault()));
 
         // A video uploaded while it is recorded: chunks by index, joined in order at finish.
         app.MapGet("/api/video-uploader/start", (HttpRequest request) =>
@@ -134,9 +139,39 @@ public sealed class StandInServer : IAsyncDisposable
         // The CDN's update and licence-info files.
         app.MapGet("/windows/{name}", (string name) => Send(Path.Combine(cdn, name)));
 
-        // Statistics and text recognition: accepted, nothing done, no text recognised.
-        app.MapPost("/add", async (HttpRequest request) => { await request.Body.CopyToAsync(Stream.Null); return Results.Ok(); });
-        app.MapPost("/text_recognition", async (HttpRequest request) => { await request.Body.CopyToAsync(Stream.Null); return Results.Text(""); });
+        // Statistics and diagnostic logs: a posted logsPack is kept as <data>/logs/<time>-<name>.
+        app.MapPost("/add", async (HttpRequest request) =>
+        {
+            if (request.HasFormContentType && (await request.ReadFormAsync()).Files["logsPack"] is { } pack)
+            {
+                var logs = Directory.CreateDirectory(Path.Combine(data, "logs")).FullName;
+                await using var stream = File.Create(Path.Combine(logs, $"{DateTime.Now:yyyyMMdd-HHmmss}-{Path.GetFileName(pack.FileName)}"));
+                await pack.CopyToAsync(stream);
+            }
+            else await request.Body.CopyToAsync(Stream.Null);
+            return Results.Ok();
+        });
+
+        // Text recognition: the lines read from the posted image, as plain text.
+        app.MapPost("/text_recognition", async (HttpRequest request) =>
+        {
+            var file = (await request.ReadFormAsync()).Files["file"];
+            if (file == null) return Results.BadRequest();
+            await using var stream = file.OpenReadStream();
+            using var image = SKBitmap.Decode(stream);
+            if (image == null) return Results.BadRequest();
+            lock (ocr) return Results.Text(ocr.Value.Detect(image, RapidOcrOptions.Default).StrRes);
+        });
+    }
+
+    /// <summary>The bundled models, by absolute paths: the parameterless InitModels looks them up from the working folder.</summary>
+    private static RapidOcr LoadOcr()
+    {
+        var models = Path.Combine(AppContext.BaseDirectory, "models", "v5");
+        var ocr = new RapidOcr();
+        ocr.InitModels(Path.Combine(models, "ch_PP-OCRv5_mobile_det.onnx"), Path.Combine(models, "ch_PP-LCNet_x0_25_textline_ori_cls_mobile.onnx"),
+            Path.Combine(models, "latin_PP-OCRv5_rec_mobile_infer.onnx"), Path.Combine(models, "ppocrv5_latin_dict.txt"));
+        return ocr;
     }
 
     private static string NewId() => Guid.NewGuid().ToString("N");
@@ -154,6 +189,7 @@ public sealed class StandInServer : IAsyncDisposable
     {
         await app.StopAsync();
         await app.DisposeAsync();
+        if (ocr.IsValueCreated) ocr.Value.Dispose();
     }
 
     private sealed record Session(string Folder, string FileName, string Chunks)

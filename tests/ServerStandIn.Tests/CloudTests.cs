@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -7,13 +8,18 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using Dalvator;
 using Dalvator.SkrApi;
+using Dalvator.Properties;
 using Dalvator.SkrApi.RealTimeFileUpload;
+using SkiaSharp;
 using Xunit;
 
 namespace ServerStandIn.Tests;
 
-/// <summary>The program's own cloud clients against the stand-in, each test on its own free loopback port.</summary>
-public sealed class CloudTests : IDisposable
+/// <summary>
+/// The program's own cloud clients against the stand-in, each test on its own free loopback port, but for those that
+/// use the program's static clients, which share one (<see cref="ProgramServer"/>).
+/// </summary>
+public sealed class CloudTests(ProgramServer program) : IDisposable, IClassFixture<ProgramServer>
 {
     private readonly string folder = Directory.CreateTempSubdirectory("standin-tests-").FullName;
     private readonly HttpClient browser = new();
@@ -21,19 +27,7 @@ public sealed class CloudTests : IDisposable
     [Fact]
     public async Task ScreenshotIsHeldUnderTheIdTheClientGotAndServedAtItsShortLink()
     {
-        await using var server = await Start();
-        // SkrApiHttpClient and SkrShortUrl reach the server through ProductUrl, which reads App.config once per
-        // process: only this test uses them.
-        var config = Path.Combine(folder, "app.config");
-        File.WriteAllText(config, $"""
-            <configuration><appSettings>
-              <add key="ServerUrlReplacements" value="http://127.0.0.1:5080=>{server.BaseAddress}" />
-            </appSettings></configuration>
-            """);
-        AppDomain.CurrentDomain.SetData("APP_CONFIG_FILE", config);
-        (SkrApiHttpClient.AppID, SkrApiHttpClient.AppName, SkrApiHttpClient.AppVersion) = (Guid.NewGuid().ToString("B"), "Dalvator", "1.0.0");
-
-        var uid = (await new FileUidApiClient(new Clients(server.BaseAddress)).GetFileUids(default))[0];
+        var uid = (await new FileUidApiClient(new Clients(program.Server.BaseAddress)).GetFileUids(default))[0];
         var datedUid = DateTime.Now.ToString("ddMMyy") + "/" + uid;
         var bytes = RandomBytes(70_000);
         var path = Path.Combine(folder, "shot.png");
@@ -42,12 +36,35 @@ public sealed class CloudTests : IDisposable
         await new SkrApiFileUpload(SkrApiHttpClient.AppID, "shot", path, datedUid, (int)CloudFileUploadType.Screenshot, "", ".png", "", false).StartAsync(default);
 
         Assert.True(await new SkrApiCheckCloudFileUploadedOk(datedUid).StartAsync());
-        // SkrShortUrl's constructor takes a Settings, which holds WPF types: it is made without it, holding the id.
-        var shortUrl = (SkrShortUrl)RuntimeHelpers.GetUninitializedObject(typeof(SkrShortUrl));
-        typeof(SkrShortUrl).GetField("uid", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(shortUrl, uid);
-        var link = shortUrl.Generate();
-        Assert.Equal(new Uri(server.BaseAddress, "s/" + uid), new Uri(link));
+        // SkrShortUrl reads a Settings, which holds WPF types: the link is built as it builds a file's.
+        var link = ProductUrl.Resolve(ProductResources.BaseUrl_ShortLink) + uid;
+        Assert.Equal(new Uri(program.Server.BaseAddress, "s/" + uid), new Uri(link));
         Assert.Equal(bytes, await browser.GetByteArrayAsync(link));
+    }
+
+    [Fact]
+    public async Task TextDrawnOnAnImageComesBackRecognised()
+    {
+        // A JPEG, as DoOcrCommandHandler sends it.
+        var path = Path.Combine(folder, "text.jpg");
+        using (var bitmap = new SKBitmap(600, 120))
+        {
+            using (var canvas = new SKCanvas(bitmap))
+            using (var font = new SKFont(SKTypeface.Default, 40))
+            using (var paint = new SKPaint { Color = SKColors.Black, IsAntialias = true })
+            {
+                canvas.Clear(SKColors.White);
+                canvas.DrawText("Invoice number 4711", 20, 75, font, paint);
+            }
+            using var file = File.Create(path);
+            bitmap.Encode(file, SKEncodedImageFormat.Jpeg, 90);
+        }
+
+        using var response = await SkrApiHttpClient.AskAiHttpClient.PostFileAsync(
+            ProductUrl.Resolve(ProductResources.BaseUrl_OcrApi) + "/text_recognition", "file", path);
+
+        response.EnsureSuccessStatusCode();
+        Assert.Equal("Invoice number 4711", (await response.Content.ReadAsStringAsync()).Trim());
     }
 
     [Fact]
@@ -159,8 +176,38 @@ public sealed class CloudTests : IDisposable
         Directory.Delete(folder, true);
     }
 
-    private sealed class Clients(Uri baseAddress) : IHttpClientFactory
+    internal sealed class Clients(Uri baseAddress) : IHttpClientFactory
     {
         public HttpClient CreateClient(string name) => new() { BaseAddress = baseAddress };
+    }
+}
+
+/// <summary>
+/// The stand-in that SkrApiHttpClient and ProductUrl reach. They read App.config once per process, so one server serves
+/// them, and the program's shipped App.config (built as this assembly's config) is used as it is, with only
+/// ServerUrlReplacements pointed at this server.
+/// </summary>
+public sealed class ProgramServer : IAsyncLifetime
+{
+    private readonly string folder = Directory.CreateTempSubdirectory("standin-program-").FullName;
+
+    public StandInServer Server { get; private set; } = null!;
+
+    public async Task InitializeAsync()
+    {
+        Server = await StandInServer.StartAsync(0, Path.Combine(folder, "data"), 1L << 30);
+        var config = XDocument.Load(typeof(ProgramServer).Assembly.Location + ".config");
+        config.Descendants("add").Single(e => (string?)e.Attribute("key") == "ServerUrlReplacements")
+            .SetAttributeValue("value", $"http://127.0.0.1:5080=>{Server.BaseAddress}");
+        var path = Path.Combine(folder, "app.config");
+        config.Save(path);
+        AppDomain.CurrentDomain.SetData("APP_CONFIG_FILE", path);
+        (SkrApiHttpClient.AppID, SkrApiHttpClient.AppName, SkrApiHttpClient.AppVersion) = (Guid.NewGuid().ToString("B"), "Dalvator", "1.0.0");
+    }
+
+    public async Task DisposeAsync()
+    {
+        await Server.DisposeAsync();
+        Directory.Delete(folder, true);
     }
 }
