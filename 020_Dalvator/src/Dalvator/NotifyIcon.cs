@@ -9,6 +9,12 @@ namespace Dalvator;
 public partial class NotifyIcon : TaskbarIcon
 {
     /// <summary>
+    /// Whether the last left click was handled: it ran a capture, stopped a recording or closed the
+    /// panel.
+    /// </summary>
+    private bool leftClickHandled;
+
+    /// <summary>
     /// The popup's Tag points back at the icon, so popup content can reach it.
     /// </summary>
     public NotifyIcon(NotifyIconVM notifyIconVM)
@@ -47,7 +53,15 @@ public partial class NotifyIcon : TaskbarIcon
             TrayPopupResolved.IsOpen = false;
             e.Handled = true;
         }
+
+        leftClickHandled = e.Handled;
     }
+
+    /// <summary>
+    /// The library opens the panel after a left click, whatever handled it; it opens only for a
+    /// click that nothing else handled.
+    /// </summary>
+    private void TaskbarIcon_PreviewTrayPopupOpen(object sender, RoutedEventArgs e) => e.Handled = leftClickHandled;
 
     private void TaskbarIcon_TrayRightMouseUp(object sender, System.Windows.RoutedEventArgs e)
     {

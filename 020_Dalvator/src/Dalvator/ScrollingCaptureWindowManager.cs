@@ -178,6 +178,9 @@ public class ScrollingCaptureWindowManager
         switch (stateManager.State)
         {
             case OverlayWindowState.Selecting:
+            case OverlayWindowState.MovingFrame:
+            case OverlayWindowState.ResizingFrame:
+            case OverlayWindowState.AdjustingFrame:
                 HideStartPanel();
                 break;
             case OverlayWindowState.Selected:

@@ -10,7 +10,8 @@ namespace Dalvator
         /// <summary>
         /// Serves one connection of the recorder: waits for it on the pipe, hands it to the waiting
         /// ConnectAsync and reads its messages until the pipe closes. The accept loop then listens
-        /// for the next one.
+        /// for the next one. Cancellation closes the connection and with it the pipe, on which the
+        /// recorder exits by itself.
         /// </summary>
         private async Task AcceptConnectionAsync(CancellationToken cancellationToken)
         {
@@ -19,6 +20,7 @@ namespace Dalvator
             logger.LogInformation("Video module connected");
 
             using var newConnection = new VideoModuleConnection(stream, ProcessEvent, loggerFactory.CreateLogger<VideoModuleConnection>());
+            using var registration = cancellationToken.Register(newConnection.Dispose);
             lock (InternalDisposeLockObject)
             {
                 connection = newConnection;
