@@ -40,7 +40,7 @@ public class ScrollingCaptureTests
         Assert.Null(detector.FindVerticalShift(Preprocess(Frame(0, Content)), Preprocess(Frame(Content + 20, Content)), out _, 1));
     }
 
-    [Fact]
+    [TrialStateFact]
     public void FreeUserIsRefusedAfterTwentySuccessfulCaptures()
     {
         var service = new ScrollingCaptureAvailabilityService(new License(false), NewTrialStateManager());
@@ -54,7 +54,7 @@ public class ScrollingCaptureTests
         Assert.False(new ScrollingCaptureAvailabilityService(new License(false), NewTrialStateManager()).CanCreateScrollingCapture());
     }
 
-    [Fact]
+    [TrialStateFact]
     public void ProUserIsNeverRefused()
     {
         var trialStateManager = NewTrialStateManager();
@@ -95,6 +95,18 @@ public class ScrollingCaptureTests
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
 
     private static TrialStateManager NewTrialStateManager() => new(new TrialStateStorage());
+
+    /// <summary>
+    /// Runs only on Linux, where XDG_DATA_HOME keeps the trial state apart; elsewhere the test would count down
+    /// the real trial state of whoever runs it.
+    /// </summary>
+    private sealed class TrialStateFactAttribute : FactAttribute
+    {
+        public TrialStateFactAttribute()
+        {
+            if (!OperatingSystem.IsLinux()) Skip = "The trial state is kept apart only on Linux.";
+        }
+    }
 
     private sealed class License(bool isPro) : ILicenseStatusProvider
     {

@@ -8,13 +8,12 @@ public class VideoRecordingControlWindowVMDesignFactory : DesignFactory<VideoRec
 {
 	public override VideoRecordingControlWindowVM Create(IServiceProvider sp)
 	{
-		// The level meters are the designer's own, and the confirmation delegate always returns
-		// false for the preview.
+		// The delegate always returns false for the preview.
 		var dispatcher = Dispatcher.CurrentDispatcher;
 		var vm = ActivatorUtilities.CreateInstance<VideoRecordingControlWindowVM>(sp,
 			new AudioLevelMeter(dispatcher), new AudioLevelMeter(dispatcher), new Func<bool?>(() => false));
-		vm.State = VideoRecordingControlWindowState.Recording;
-		vm.UpdateDuration(TimeSpan.Parse("00:23:45"), TimeSpan.FromMinutes(60));
+		vm.State = VideoRecordingControlWindowState.Selecting;
+		vm.UpdateDuration(TimeSpan.Parse("00:23:45"), TimeSpan.Zero);
 		return vm;
 	}
 }

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
 
-namespace VelreTix;
+namespace Dalvator;
 
 /// <summary>
 /// Publishes an element's current DPI scale as an attached property. It stays up to date across
