@@ -176,7 +176,7 @@ public sealed class CloudTests(ProgramServer program) : IDisposable, IClassFixtu
         Directory.Delete(folder, true);
     }
 
-    internal sealed class Clients(Uri baseAddress) : IHttpClientFactory
+    private sealed class Clients(Uri baseAddress) : IHttpClientFactory
     {
         public HttpClient CreateClient(string name) => new() { BaseAddress = baseAddress };
     }
