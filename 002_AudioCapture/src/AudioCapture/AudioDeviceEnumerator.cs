@@ -43,10 +43,16 @@ public static class AudioDeviceEnumerator
         {
             foreach (Role role in new[] { Role.Console, Role.Multimedia, Role.Communications })
             {
-                // This throws when no device exists for this flow and role, which ends the whole
-                // logging pass.
-                MMDevice audioDevice = deviceEnumerator.GetDefaultAudioEndpoint(dataFlow, role);
-                logger.LogDebug("Default audio device: flow={dataFlow}, role={role}, name=\"{deviceName}\"", dataFlow, role, audioDevice.FriendlyName);
+                // This throws when no device exists for this flow and role, so that pair is
+                // skipped.
+                try
+                {
+                    MMDevice audioDevice = deviceEnumerator.GetDefaultAudioEndpoint(dataFlow, role);
+                    logger.LogDebug("Default audio device: flow={dataFlow}, role={role}, name=\"{deviceName}\"", dataFlow, role, audioDevice.FriendlyName);
+                }
+                catch
+                {
+                }
             }
         }
     }
