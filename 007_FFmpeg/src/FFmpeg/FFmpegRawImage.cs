@@ -47,12 +47,15 @@ namespace FFmpeg
         private unsafe static IReadOnlyList<Memory<byte>> GetData(AVFrame* frame)
         {
             var result = new List<Memory<byte>>();
+            var desc = ffmpeg.av_pix_fmt_desc_get((AVPixelFormat)frame->format);
+            int chromaHeight = desc == null ? frame->height : -((-frame->height) >> desc->log2_chroma_h);
 
             for (uint n = 0; n < ffmpeg.AV_NUM_DATA_POINTERS && frame->data[n] != null; ++n)
             {
-                // Each plane is sized as height * linesize; for I420 the chroma planes hold fewer
-                // rows than height, so their spans can reach past the plane.
-                result.Add(new UnmanagedMemoryManager<byte>(frame->data[n], frame->height * frame->linesize[n]).Memory);
+                // Each plane is sized as rows * linesize; chroma planes (1 and 2) hold the
+                // subsampled number of rows, other planes hold the full height.
+                int rows = (n == 1 || n == 2) ? chromaHeight : frame->height;
+                result.Add(new UnmanagedMemoryManager<byte>(frame->data[n], rows * frame->linesize[n]).Memory);
             }
 
             return result;
