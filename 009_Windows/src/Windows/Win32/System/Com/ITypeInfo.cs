@@ -86,11 +86,17 @@ internal unsafe partial struct ITypeInfo
     [OverloadResolutionPriority(1)]
     internal HRESULT GetNames(int memid, out SysFreeStringSafeHandle rgBstrNames, uint cMaxNames, out uint pcNames)
     {
-        BSTR __rgBstrNames_local;
+        BSTR[] __rgBstrNames_local = new BSTR[Math.Max(cMaxNames, 1u)];
         fixed (uint* pcNames2 = &pcNames)
+        fixed (BSTR* __rgBstrNames_ptr = __rgBstrNames_local)
         {
-            HRESULT result = GetNames(memid, &__rgBstrNames_local, cMaxNames, pcNames2);
-            rgBstrNames = new SysFreeStringSafeHandle((nint)__rgBstrNames_local, ownsHandle: true);
+            HRESULT result = GetNames(memid, __rgBstrNames_ptr, cMaxNames, pcNames2);
+            rgBstrNames = new SysFreeStringSafeHandle((nint)__rgBstrNames_local[0], ownsHandle: true);
+            for (int i = 1; i < __rgBstrNames_local.Length; i++)
+            {
+                new SysFreeStringSafeHandle((nint)__rgBstrNames_local[i], ownsHandle: true).Dispose();
+            }
+
             return result;
         }
     }
