@@ -21,13 +21,16 @@ public class MouseHotkeyMonitorTests
             HotkeyPressed += (_, _) => FiredSignal.Release();
         }
 
-        public void Send(params uint[] messages)
+        /// <summary>Returns, per message, whether the hook keeps it from applications.</summary>
+        public bool[] Send(params uint[] messages)
         {
-            foreach (var message in messages)
+            var blocked = new bool[messages.Length];
+            for (int i = 0; i < messages.Length; i++)
             {
                 var data = default(MSLLHOOKSTRUCT);
-                Assert.False(OnMouseMessage(message, ref data));
+                blocked[i] = OnMouseMessage(messages[i], ref data);
             }
+            return blocked;
         }
     }
 
@@ -36,10 +39,12 @@ public class MouseHotkeyMonitorTests
     {
         using var monitor = new Monitor();
 
-        monitor.Send(LeftDown, LeftUp, RightDown);
+        Assert.Equal(new[] { false, false, false }, monitor.Send(LeftDown, LeftUp, RightDown));
         Assert.False(monitor.FiredSignal.Wait(200));
 
-        monitor.Send(LeftDown);
+        // The press that completes the hotkey and its release don't reach the window under the
+        // cursor; the other button's release does.
+        Assert.Equal(new[] { true, false, true }, monitor.Send(LeftDown, RightUp, LeftUp));
         Assert.True(monitor.FiredSignal.Wait(5000));
     }
 
