@@ -111,14 +111,14 @@ namespace ScreenRecorder
 		}
 
 		/// <summary>
-		/// Only valid from Idle, so a new recording cannot replace one that is running. Reaching
-		/// Stopped after a recording ends allows no further Start here.
+		/// Only valid from Stopped, the state before any recording and after one ends, so a new
+		/// recording cannot replace one that is running.
 		/// </summary>
 		private ValueTask ProcessStartCommandAsync(StartCommand command)
 		{
 			lock (lockObject)
 			{
-				EnsureValidPipelineState(PipelineState.Idle);
+				EnsureValidPipelineState(PipelineState.Stopped);
 
 				try
 				{
@@ -278,8 +278,8 @@ namespace ScreenRecorder
 		{
 			lock (lockObject)
 			{
-				// Terminating is refused while a recording is active or stopped.
-				EnsureValidPipelineState(PipelineState.Idle);
+				// Terminating is refused while a recording is running or paused.
+				EnsureValidPipelineState(PipelineState.Stopped);
 
 				return commandQueue.Responses.WriteAsync(new TerminateResponse());
 			}
