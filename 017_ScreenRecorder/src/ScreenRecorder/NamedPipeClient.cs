@@ -26,7 +26,7 @@ public class NamedPipeClient
 
     public NamedPipeClient(ICommandProducer commandQueue, CommandFactory commandFactory, ILogger<NamedPipeClient>? logger = null)
     {
-        this.logger = logger ?? Microsoft.Extensions.Logging.Abstractions.NullLogger.Instance;
+        this.logger = logger ?? Microsoft.Extensions.Logging.Abstractions.NullLogger<NamedPipeClient>.Instance;
         this.commandQueue = commandQueue ?? throw new ArgumentNullException(nameof(commandQueue));
         this.commandFactory = commandFactory ?? throw new ArgumentNullException(nameof(commandFactory));
     }
