@@ -84,6 +84,11 @@ namespace ScreenCapture
                 // on failure.
                 if (hBitmap != HBITMAP.Null)
                 {
+                    if (hdcMem != HDC.Null)
+                    {
+                        PInvoke.DeleteDC(hdcMem);
+                        hdcMem = HDC.Null;
+                    }
                     PInvoke.DeleteObject(hBitmap);
                 }
                 throw;
