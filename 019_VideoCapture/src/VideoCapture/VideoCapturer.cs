@@ -193,8 +193,8 @@ public partial class VideoCapturer : DxgiCapturer
         d3d11DeviceContext.Ptr->CopySubresourceRegion(
                 (ID3D11Resource*)stagingTexture,
                 0,
-                0,
-                0,
+                (uint)(srcCaptureArea.Left - captureArea.Left),
+                (uint)(srcCaptureArea.Top - captureArea.Top),
                 0,
                 (ID3D11Resource*)capturedImageResource,
                 0,
