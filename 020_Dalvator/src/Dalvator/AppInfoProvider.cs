@@ -17,11 +17,11 @@ namespace Dalvator
             ILogger<AppInfoProvider>? logger
         )
         {
-            // Takes the first informational version; Version.Parse throws on null or on suffixes
-            // like "-beta" or "+hash", which would fail construction.
+            // Takes the first informational version and drops any suffix like "-beta" or "+hash";
+            // Version.Parse still throws on null, which would fail construction.
             var informationalVersion = Assembly.GetExecutingAssembly().GetCustomAttributes<AssemblyInformationalVersionAttribute>().Select(x => x.InformationalVersion).FirstOrDefault();
 
-            this.Version = Version.Parse(informationalVersion);
+            this.Version = Version.Parse(informationalVersion?.Split('-', '+')[0]);
             this.AppId = settings.AppId;
 
             if (logger != null)
