@@ -56,15 +56,22 @@ namespace Dalvator
 			contentHost = FindContentHost(textBox);
 			charWidth = MeasureMonoCharWidth(textBox);
 
+			// The view this behavior last wrote, at the columns it was wrapped with
+			string lastWrapped = HardWrapToColumns(originalText, columns, out _);
+
 			// Compute how many columns from the current viewport
 			double w = GetWrapWidth();
 			// The +0.01 keeps an exact fit from rounding down: 400 / 8 gives 50 columns, not 49.
 			// There is at least one column even at zero width, and columns is set only here.
 			columns = Math.Max(1, (int)Math.Floor((w + 0.01) / charWidth));
 
-			// Initialize reflow from current content
-			originalText = Normalize(textBox.Text);
-			// caretMap is still empty here, so the caret is only clamped to the text length.
+			// Initialize reflow from current content, unless it is still the wrapped view of originalText
+			if (textBox.Text != lastWrapped)
+			{
+				originalText = Normalize(textBox.Text);
+				caretMap = Array.Empty<int>();
+			}
+			// With new content caretMap is empty here, so the caret is only clamped to the text length.
 			ReflowSetCaret(OriginalIndexFromVisible(textBox.CaretIndex));
 		}
 
