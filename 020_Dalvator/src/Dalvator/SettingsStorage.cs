@@ -92,6 +92,7 @@ namespace Dalvator {
 
         public Settings Load() {
             Settings? settings;
+            var readCompleted = false;
             try {
                 string json;
 
@@ -104,6 +105,8 @@ namespace Dalvator {
                     logger.LogInformation("Settings file not found, using defaults");
                     json = "{}";
                 }
+
+                readCompleted = true;
 
                 settings = Deserialize(json);
 
@@ -120,8 +123,10 @@ namespace Dalvator {
                 settings = new Settings();
             }
 
-            // Always written back, so repairs and defaults reach the file right after loading.
-            Save(settings);
+            // Written back once the file was read, so repairs and defaults reach the file right after loading.
+            if(readCompleted) {
+                Save(settings);
+            }
 
             return settings;
         }
