@@ -260,7 +260,8 @@ namespace Dalvator
             cameraCapturer = new(CameraDeviceId, videoRect.Size, frameRate, loggerFactory, reducedLogging);
 
             // Frames are read off the UI thread; each frame is then drawn through the dispatcher.
-            Task.Run(() => ProcessCameraFramesAsync(cameraCapturer, newCameraCapturerInstanceId));
+            var newCameraCapturer = cameraCapturer;
+            Task.Run(() => ProcessCameraFramesAsync(newCameraCapturer, newCameraCapturerInstanceId));
         }
 
         private async Task ProcessCameraFramesAsync(CameraCapturer cameraCapturer, long cameraCapturerInstanceId)
