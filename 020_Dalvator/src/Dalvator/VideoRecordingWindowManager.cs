@@ -48,7 +48,8 @@ public class VideoRecordingWindowManager : BaseDisposable {
 
 	[UIThread]
 	public Task<VideoRecordingAreaSelection> SelectVideoRecordingArea(string diskName, int frameRate) {
-		// A new selection replaces the previous session reference without disposing it.
+		// A new selection disposes the previous session before replacing it.
+		session?.Dispose();
 		session = new VideoRecordingSession(settingsManager, dispatcher, selectAudioDevicesVM, selectCameraDevicesVM, mediator, mutedMicrophoneWarningManager, loggerFactory, diskName, frameRate);
 		return session.SelectionTask;
 	}
