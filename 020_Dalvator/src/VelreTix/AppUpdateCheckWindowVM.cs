@@ -121,7 +121,7 @@ namespace VelreTix
                 this.SetFlowDocument(updates);
                 this.State = AppUpdateCheckWindowState.Loaded;
             }
-            catch (OperationCanceledException)
+            catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
             {
             }
             catch (Exception exception)
