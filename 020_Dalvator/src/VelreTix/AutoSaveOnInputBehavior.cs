@@ -69,6 +69,26 @@ public sealed class AutoSaveOnInputBehavior : Behavior<FrameworkElement>
     }
 
     /// <summary>
+    /// This method is called when the behavior is being detached from its <see cref="AssociatedObject"/>.
+    /// </summary>
+    protected override void OnDetaching()
+    {
+        var target = AssociatedObject;
+        if (target != null)
+        {
+            target.RemoveHandler(UIElement.LostKeyboardFocusEvent, new KeyboardFocusChangedEventHandler(OnLostKeyboardFocus));
+            target.RemoveHandler(UIElement.PreviewKeyDownEvent, new KeyEventHandler(OnPreviewKeyDown));
+            target.RemoveHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(OnImmediate));
+            target.RemoveHandler(ToggleButton.UncheckedEvent, new RoutedEventHandler(OnImmediate));
+            target.RemoveHandler(Selector.SelectionChangedEvent, new SelectionChangedEventHandler(OnSelectionChanged));
+            target.RemoveHandler(Thumb.DragCompletedEvent, new DragCompletedEventHandler(OnDragCompleted));
+            target.RemoveHandler(AutoSaveRequestEvent, new RoutedEventHandler(OnAutoSaveRequested));
+        }
+
+        base.OnDetaching();
+    }
+
+    /// <summary>
     /// Handles the lost keyboard focus event.
     /// </summary>
     /// <param name="sender">The sender of the event.</param>
@@ -136,7 +156,7 @@ public sealed class AutoSaveOnInputBehavior : Behavior<FrameworkElement>
         // Runs at Background priority, after pending binding transfers at higher dispatcher
         // priorities have completed, so SaveSettings sees the new values. If the DataContext is
         // not a SettingsWindowVM, nothing is saved.
-        AssociatedObject.Dispatcher.BeginInvoke(new Action(() =>
+        AssociatedObject?.Dispatcher.BeginInvoke(new Action(() =>
         {
             (AssociatedObject?.DataContext as SettingsWindowVM)?.SaveSettings();
         }), DispatcherPriority.Background);
