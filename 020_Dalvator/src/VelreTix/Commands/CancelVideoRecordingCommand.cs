@@ -25,7 +25,7 @@ public class CancelVideoRecordingCommandHandler : IRequestHandler<CancelVideoRec
         this.logger = logger;
     }
 
-    public async Task<Unit> Handle(CancelVideoRecordingCommand request, CancellationToken cancellationToken)
+    public async Task Handle(CancelVideoRecordingCommand request, CancellationToken cancellationToken)
     {
         try
         {
@@ -42,7 +42,5 @@ public class CancelVideoRecordingCommandHandler : IRequestHandler<CancelVideoRec
 
             logger.LogError(ex, "Failed to cancel video recording");
         }
-
-        return Unit.Value;
     }
 }
