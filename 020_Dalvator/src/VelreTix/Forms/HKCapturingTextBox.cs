@@ -247,13 +247,13 @@ namespace VelreTix.Forms
             base.OnEnter(e);
             // Clears the box on focus or click to show that capture has started.
             this.Text = "";
-            InputInitiated.Invoke(this, e);
+            InputInitiated?.Invoke(this, e);
         }
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
             this.Text = "";
-            InputInitiated.Invoke(this, e);
+            InputInitiated?.Invoke(this, e);
         }
         protected override void OnLeave(EventArgs e)
         {
