@@ -151,7 +151,8 @@ public partial class HotkeyBox : UserControl
         e.Handled = true;
 
         clearOnFocusFromClick = true;
-        prevHotkey = Hotkey;
+        if (!isCapturing)
+            prevHotkey = Hotkey;
         // Clicking clears the stored hotkey immediately and saves it; prevHotkey keeps the old
         // value so cancelling or an invalid combination can restore it.
         Hotkey = Hotkey.Empty;
@@ -410,6 +411,7 @@ public partial class HotkeyBox : UserControl
             final = Hotkey.IsValid(pendingHotkey) ? pendingHotkey : prevHotkey;
 
         Hotkey = final;
+        RaiseAutoSaveRequest();
         isCapturing = false;
 
         downKeys.Clear();
@@ -443,6 +445,7 @@ public partial class HotkeyBox : UserControl
         downKeys.Clear();
         primaryKey = Key.None;
         Hotkey = prevHotkey;
+        RaiseAutoSaveRequest();
 
         // Shows prevHotkey directly, because OnHotkeyChanged may not refresh the display when the
         // restored value equals the current one.
