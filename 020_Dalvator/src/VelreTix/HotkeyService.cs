@@ -102,13 +102,13 @@ namespace VelreTix
 		/// </summary>
 		private Task RecordVideoHotkeyHandler()
 		{
-			if (operationStateProvider.CurrentOperation is OperationState.Idle)
+			if (operationStateProvider.CurrentOperation is OperationType.None)
 			{
 				logger.LogInformation("Hotkey: On start record video");
 				return mediator.Send(new RecordVideoCommand());
 			}
 			
-			// Checked after the Idle case, so a state that is neither idle nor recording falls
+			// Checked after the None case, so a state that is neither idle nor recording falls
 			// through to the no-op.
 			if (operationStateProvider.IsRecording)
 			{
