@@ -147,7 +147,7 @@ public partial class OverlayWindowVM : ObservableObject {
 
 	[RelayCommand]
 	private void StartMove(MouseButtonEventArgs e) {
-		if (stateManager.State == OverlayWindowState.None) {
+		if (stateManager.State == OverlayWindowState.Selected) {
 			CaptureMouse(e.Source as UIElement);
 			movingBehavior = new RectangleMovingBehavior(FrameRect, new Rect(0, 0, WindowObservedWidth, WindowObservedHeight),
 				e.GetPosition(null));
