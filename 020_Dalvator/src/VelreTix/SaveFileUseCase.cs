@@ -49,6 +49,7 @@ namespace VelreTix
             else if (fileInfo.Type == (int)Solvivio.Operations.FileType.SCREENSHOT)
             {
                 showLocalSaveNotification = false;
+                saveToServer = false;
 
                 // Bit 2 in either value turns upload on. The storage-type checks below run
                 // afterwards and can turn it off again, so memory, folder and NO_STORE always win.
