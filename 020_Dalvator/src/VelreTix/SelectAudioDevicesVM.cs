@@ -33,6 +33,8 @@ namespace VelreTix
         [ObservableProperty]
         private string? selectedOutputAudioDevice;
 
+        private bool updatingAudioDevices;
+
         private SelectAudioDevicesVM(Settings settings)
         {
             this.settings = settings;
@@ -69,11 +71,19 @@ namespace VelreTix
                 // A saved id that no longer matches any listed entry, such as an unplugged device,
                 // falls back to the console default without overwriting the saved id until the
                 // user picks again.
-                SelectedInputAudioDevice = InputAudioDevices.Any(x => x.Id == settings.CaptureInputAudioDeviceId) ?
-                    settings.CaptureInputAudioDeviceId : "DefaultConsole";
+                updatingAudioDevices = true;
+                try
+                {
+                    SelectedInputAudioDevice = InputAudioDevices.Any(x => x.Id == settings.CaptureInputAudioDeviceId) ?
+                        settings.CaptureInputAudioDeviceId : "DefaultConsole";
 
-                SelectedOutputAudioDevice = OutputAudioDevices.Any(x => x.Id == settings.CaptureOutputAudioDeviceId) ?
-                    settings.CaptureOutputAudioDeviceId : "DefaultConsole";
+                    SelectedOutputAudioDevice = OutputAudioDevices.Any(x => x.Id == settings.CaptureOutputAudioDeviceId) ?
+                        settings.CaptureOutputAudioDeviceId : "DefaultConsole";
+                }
+                finally
+                {
+                    updatingAudioDevices = false;
+                }
             }
         }
 
@@ -134,7 +144,7 @@ namespace VelreTix
         /// </summary>
         partial void OnSelectedInputAudioDeviceChanged(string? value)
         {
-            if (value is null || settings.CaptureInputAudioDeviceId == value)
+            if (value is null || updatingAudioDevices || settings.CaptureInputAudioDeviceId == value)
                 return;
 
             settings.CaptureInputAudioDeviceId = value;
@@ -142,7 +152,7 @@ namespace VelreTix
         }
         partial void OnSelectedOutputAudioDeviceChanged(string? value)
         {
-            if (value is null || settings.CaptureOutputAudioDeviceId == value)
+            if (value is null || updatingAudioDevices || settings.CaptureOutputAudioDeviceId == value)
                 return;
 
             settings.CaptureOutputAudioDeviceId = value;
