@@ -40,7 +40,7 @@ namespace VelreTix.SkrChildApp
             }
             _process = new()
             {
-                StartInfo = new(ProcessName)
+                StartInfo = new(ProcessPath)
                 {
                     WorkingDirectory = Path.GetDirectoryName(ProcessPath),
                 },
