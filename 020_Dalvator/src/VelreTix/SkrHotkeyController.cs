@@ -125,6 +125,7 @@ namespace VelreTix
 			// The keys are ORed into one value, e.g. {LControlKey, A} becomes Control|A
 			// (0x20000|0x41).
 			Keys keys = _keys
+			            .Where(key => key != Keys.LWin && key != Keys.RWin)
 			            .Select(key => ConvertToNonSuffixModifier(key))
 			            .Aggregate(Keys.None, (current, key) => current | key);
 
@@ -148,6 +149,7 @@ namespace VelreTix
 			}
 
 			Keys keys = _keys
+			            .Where(key => key != Keys.LWin && key != Keys.RWin)
 			            .Select(key => ConvertToNonSuffixModifier(key))
 			            .Aggregate(Keys.None, (current, key) => current | key);
 
@@ -174,6 +176,9 @@ namespace VelreTix
 
 				if (keys.HasFlag(Keys.Shift))
 					modifiers |= KeyModifiers.Shift;
+
+				if (_keys.Contains(Keys.LWin) || _keys.Contains(Keys.RWin))
+					modifiers |= KeyModifiers.Windows;
 
 				// The low 16 bits hold the key code and the high bits the modifier flags.
 				// Control|A gives 0x41.
