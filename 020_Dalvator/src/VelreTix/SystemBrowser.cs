@@ -12,7 +12,7 @@ namespace VelreTix
         {
             try
             {
-                Process.Start(link);
+                Process.Start(new ProcessStartInfo(link) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
