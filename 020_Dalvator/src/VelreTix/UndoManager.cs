@@ -24,7 +24,7 @@ namespace VelreTix
         public UndoManager(ILogger<UndoManager> logger = null)
         {
             // Falls back to NullLogger so logging calls need no null checks.
-            this.logger = logger ?? NullLogger.Instance;
+            this.logger = logger ?? NullLogger<UndoManager>.Instance;
         }
 
         [RelayCommand(CanExecute = nameof(CanUndo))]
