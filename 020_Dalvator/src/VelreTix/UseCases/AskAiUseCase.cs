@@ -84,9 +84,9 @@ namespace VelreTix.UseCases
                     // The client is shared, so the previous x-hash header is removed before adding
                     // the new one; two Adds would send two values.
                     httpClient.DefaultRequestHeaders.Remove("x-hash");
-                    // The hash is taken over the name of the original file, while the upload below
-                    // also sends the original file, not the downscaled copy.
-                    httpClient.DefaultRequestHeaders.Add("x-hash", GetHash(Path.GetFileName(filePath)));
+                    // The hash is taken over the name of the downscaled copy, which is the file the
+                    // upload below sends.
+                    httpClient.DefaultRequestHeaders.Add("x-hash", GetHash(Path.GetFileName(newFilePath)));
 
                     // No additional fields
                     var formFields = new Dictionary<string, string>();
@@ -94,7 +94,7 @@ namespace VelreTix.UseCases
                     var uploader = new FilePostUploader(
                         httpClient,
                         "file",
-                        filePath,
+                        newFilePath,
                         formFields,
                         BaseUrl + "/api/solvivio/v1/upload",
                         cts.Token,
