@@ -295,10 +295,11 @@ public partial class VideoRecordingCameraWindowVM : ObservableObject, IDisposabl
             });
         }
 
-        cameraCapturer = new CameraCapturer(CameraDeviceId, videoAreaSize, frameRate, loggerFactory, reducedLogging);
+        var newCameraCapturer = new CameraCapturer(CameraDeviceId, videoAreaSize, frameRate, loggerFactory, reducedLogging);
+        cameraCapturer = newCameraCapturer;
         // Each capturer gets its own loop together with the id it was started under. The loop ends
         // when that capturer's channel completes or faults.
-        _ = Task.Run(() => ProcessCameraFramesAsync(cameraCapturer, newCameraCapturerInstanceId));
+        _ = Task.Run(() => ProcessCameraFramesAsync(newCameraCapturer, newCameraCapturerInstanceId));
     }
 
     private async Task ProcessCameraFramesAsync(CameraCapturer cameraCapturer, long cameraCapturerInstanceId)
