@@ -225,13 +225,12 @@ namespace ScreenCaptureDda
                     back = 1
                 }
                 ;
-            // The overlap is copied to (0,0) of the staging texture, so the capture area's
-            // Left/Top act as the source offset. This only lines up when the capture area starts
-            // inside the image.
+            // The overlap lands at its offset within the capture area, so a capture area that
+            // starts left of or above the image keeps its cleared margin there.
             d3d11DeviceContext.Ptr->CopySubresourceRegion(
                 pDstResource: stagingTexture,
                 DstSubresource: 0,
-                DstX: 0, DstY: 0, DstZ: 0,
+                DstX: (uint)(overlapRegion.Left - captureArea.Left), DstY: (uint)(overlapRegion.Top - captureArea.Top), DstZ: 0,
                 pSrcResource: (ID3D11Resource*)capturedImage.Ptr,
                 SrcSubresource: 0,
                 pSrcBox: &region);
