@@ -82,7 +82,7 @@ namespace Dalvator {
 				var versions = XDocument.Load(await response.Content.ReadAsStreamAsync().ConfigureAwait(continueOnCapturedContext: false));
 				SetFlowDocument(versions);
 				State = AppUpdateCheckWindowState.Loaded;
-			} catch (OperationCanceledException) {
+			} catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested) {
 			} catch (Exception ex) {
 				logger.LogError(ex, "Error downloading app update list from server");
 				ErrorMessage = Resources.Notify_FailedToDownloadDataFromServer;
