@@ -33,6 +33,23 @@ public sealed class AutoSaveOnInputBehavior : Behavior<FrameworkElement>
       r.AddHandler(AutoSaveRequestEvent, new RoutedEventHandler(OnAutoSaveRequested), handledEventsToo: true);
    }
 
+   protected override void OnDetaching()
+   {
+      var r = AssociatedObject;
+      if (r != null)
+      {
+         r.RemoveHandler(UIElement.LostKeyboardFocusEvent, new KeyboardFocusChangedEventHandler(OnLostKeyboardFocus));
+         r.RemoveHandler(UIElement.PreviewKeyDownEvent, new KeyEventHandler(OnPreviewKeyDown));
+         r.RemoveHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(OnImmediate));
+         r.RemoveHandler(ToggleButton.UncheckedEvent, new RoutedEventHandler(OnImmediate));
+         r.RemoveHandler(Selector.SelectionChangedEvent, new SelectionChangedEventHandler(OnSelectionChanged));
+         r.RemoveHandler(Thumb.DragCompletedEvent, new DragCompletedEventHandler(OnDragCompleted));
+         r.RemoveHandler(AutoSaveRequestEvent, new RoutedEventHandler(OnAutoSaveRequested));
+      }
+
+      base.OnDetaching();
+   }
+
    private void OnLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
    {
       // Only text entry saves on focus loss; toggles, selectors and thumbs save through their own
@@ -72,7 +89,7 @@ public sealed class AutoSaveOnInputBehavior : Behavior<FrameworkElement>
    private void SaveAfterBindings()
    {
       // let other bindings update in response to focus change etc. first
-      AssociatedObject.Dispatcher.BeginInvoke(new Action(() =>
+      AssociatedObject?.Dispatcher.BeginInvoke(new Action(() =>
       {
          if (AssociatedObject?.DataContext is SettingsWindowVM vm)
          {
