@@ -32,7 +32,7 @@ public unsafe class ScreenCapturer : DxgiCapturer
 		MousePointer? mousePointer,
 		ILogger<ScreenCapturer>? logger = null)
 	{
-		this.logger = logger ?? NullLogger.Instance;
+		this.logger = (ILogger?)logger ?? NullLogger.Instance;
 		// An empty or negative area would give a zero-sized copy box and image.
 		if ((captureArea.Width <= 0) || (captureArea.Height <= 0))
 		{

@@ -50,7 +50,7 @@ public partial class VideoCapturer : DxgiCapturer
             StoppableStopwatch stopwatch,
             ILogger<VideoCapturer> logger = null)
     {
-        this.logger = logger ?? NullLogger.Instance;
+        this.logger = (ILogger?)logger ?? NullLogger.Instance;
         if (captureArea.Width <= 0 || captureArea.Height <= 0)
         {
             throw new ArgumentOutOfRangeException(nameof(captureArea));

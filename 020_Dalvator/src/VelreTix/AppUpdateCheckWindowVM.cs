@@ -71,7 +71,7 @@ namespace VelreTix
             ILogger<AppUpdateCheckWindowVM> logger)
         {
             // Falls back to a no-op logger so the design-time subclass can pass null.
-            this.logger = logger ?? NullLogger.Instance;
+            this.logger = (ILogger?)logger ?? NullLogger.Instance;
             this.mediator = mediator;
             this.httpClientFactory = httpClientFactory;
             this.CurrentVersion = appInfoProvider.Version.ToString();

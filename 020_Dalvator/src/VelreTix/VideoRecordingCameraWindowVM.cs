@@ -91,7 +91,7 @@ public partial class VideoRecordingCameraWindowVM : ObservableObject, IDisposabl
         CameraDeviceId = cameraDeviceId;
         this.frameRate = frameRate;
         this.loggerFactory = loggerFactory;
-        logger = loggerFactory?.CreateLogger<VideoRecordingCameraWindowVM>() ?? NullLogger.Instance;
+        logger = (ILogger?)loggerFactory?.CreateLogger<VideoRecordingCameraWindowVM>() ?? NullLogger.Instance;
         WindowShape = settings.CameraWindowShape;
         OnWindowShapeChanged(WindowShape);
     }

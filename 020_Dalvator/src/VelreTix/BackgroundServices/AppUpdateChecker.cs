@@ -40,7 +40,7 @@ public class AppUpdateChecker : IHostedService
         System.Windows.Threading.Dispatcher dispatcher,
         ILogger<AppUpdateChecker>? logger)
     {
-        this.logger = logger ?? Microsoft.Extensions.Logging.Abstractions.NullLogger.Instance;
+        this.logger = (ILogger?)logger ?? Microsoft.Extensions.Logging.Abstractions.NullLogger.Instance;
         this.appInfoProvider = appInfoProvider;
         settings = settingsManager.Settings;
         this.notificationService = notificationService;

@@ -34,7 +34,7 @@ public class AppUpdateChecker : IHostedService
         HttpClients httpClients,
         ILogger<AppUpdateChecker> logger)
     {
-        this.logger = logger ?? NullLogger.Instance;
+        this.logger = (ILogger?)logger ?? NullLogger.Instance;
         this.appInfo = appInfo;
         this.settings = settings;
         this.notificationManager = notificationManager;
