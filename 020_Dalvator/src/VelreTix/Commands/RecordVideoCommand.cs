@@ -21,13 +21,13 @@ using VelreTix.UseCases;
 
 namespace VelreTix.Commands;
 
-public class RecordVideoCommand : IRequest;
+public class RecordVideoCommand : IRequest<Unit>;
 
 /// <summary>
 /// Runs one whole recording: area selection, disk checks, recording, then cloud upload or local
 /// save.
 /// </summary>
-public class RecordVideoCommandHandler : IRequestHandler<RecordVideoCommand>
+public class RecordVideoCommandHandler : IRequestHandler<RecordVideoCommand, Unit>
 {
     /// <summary>
     /// Three tiers: do not start at or below 100 MiB, warn at 300 MiB, stop at 90 MiB.

@@ -6,7 +6,7 @@ namespace VelreTix.Commands;
 /// Opens or restores the settings window, optionally jumping to a tab; Buy Pro wins when both flags
 /// are set.
 /// </summary>
-public class ShowSettingsWindowCommand : IRequest
+public class ShowSettingsWindowCommand : IRequest<Unit>
 {
     public bool SwitchToBuyProTab { get; }
 
@@ -19,7 +19,7 @@ public class ShowSettingsWindowCommand : IRequest
     }
 }
 
-public class ShowSettingsWindowCommandHandler : IRequestHandler<ShowSettingsWindowCommand>
+public class ShowSettingsWindowCommandHandler : IRequestHandler<ShowSettingsWindowCommand, Unit>
 {
     private readonly SettingsWindow settingsWindow;
 

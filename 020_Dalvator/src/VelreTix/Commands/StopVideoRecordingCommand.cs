@@ -6,12 +6,12 @@ using VelreTix.SkrSlaveApp;
 
 namespace VelreTix.Commands;
 
-public class StopVideoRecordingCommand : IRequest;
+public class StopVideoRecordingCommand : IRequest<Unit>;
 
 /// <summary>
 /// Asks the video module to finish recording and keep the file; also used on low disk space.
 /// </summary>
-public class StopVideoRecordingCommandHandler : IRequestHandler<StopVideoRecordingCommand>
+public class StopVideoRecordingCommandHandler : IRequestHandler<StopVideoRecordingCommand, Unit>
 {
     private readonly VideoModuleAppProxy videoModule;
     private readonly NotificationService notificationService;

@@ -2,7 +2,4 @@ using MediatR;
 
 namespace VelreTix.Commands;
 
-/// <summary>
-/// Request without a handler in these files.
-/// </summary>
-public class ToggleVideoRecordingPauseCommand : IRequest;
+public class ToggleVideoRecordingPauseCommand : IRequest<Unit>;

@@ -8,7 +8,7 @@ using VelreTix.UseCases;
 
 namespace VelreTix.Commands;
 
-public class UploadFileToCloudCommand : IRequest
+public class UploadFileToCloudCommand : IRequest<Unit>
 {
     public string? FilePath { get; }
 
@@ -22,7 +22,7 @@ public class UploadFileToCloudCommand : IRequest
 /// Uploads a file, either the given path or one picked in a dialog, and opens the resulting link in
 /// the browser.
 /// </summary>
-public class UploadFileToCloudCommandHandler : IRequestHandler<UploadFileToCloudCommand>
+public class UploadFileToCloudCommandHandler : IRequestHandler<UploadFileToCloudCommand, Unit>
 {
     private readonly SettingsManager settingsManager;
     private readonly Settings settings;

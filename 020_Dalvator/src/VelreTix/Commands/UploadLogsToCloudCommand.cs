@@ -7,13 +7,13 @@ using VelreTix.UseCases;
 
 namespace VelreTix.Commands;
 
-public class UploadLogsToCloudCommand : IRequest;
+public class UploadLogsToCloudCommand : IRequest<Unit>;
 
 /// <summary>
 /// Archives the app data folder into a timestamped zip in the temp folder and uploads it; every
 /// failure is logged and swallowed.
 /// </summary>
-public class UploadLogsToCloudCommandHandler : IRequestHandler<UploadLogsToCloudCommand>
+public class UploadLogsToCloudCommandHandler : IRequestHandler<UploadLogsToCloudCommand, Unit>
 {
     private readonly SettingsWindow settingsWindow;
     private readonly SettingsManager settingsManager;
