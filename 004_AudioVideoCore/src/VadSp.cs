@@ -26,7 +26,7 @@ namespace AudioVideoCore
             short[] index_vector = self.index_vector;
             short[] low_value_vector = self.low_value_vector;
             // Each channel owns 16 consecutive slots in both vectors.
-            int p = (int)(channel << 4);
+            int p = channel << 4;
             // position stays -1 when feature_value is not below the largest kept value. In that
             // case nothing is inserted.
             int position = -1;
@@ -35,7 +35,7 @@ namespace AudioVideoCore
 
             int i;
             // Each value in |low_value_vector| gets one frame older; values that reached age 100 are removed.
-            for (i = 0; i < (int)kMaxResolution; i++)
+            for (i = 0; i < kMaxResolution; i++)
             {
                 if (index_vector[p + i] != 100)
                 {
@@ -43,7 +43,7 @@ namespace AudioVideoCore
                 }
                 else
                 {
-                    for (int j = i; j < (int)(kMaxResolution - 1); j++)
+                    for (int j = i; j < kMaxResolution - 1; j++)
                     {
                         low_value_vector[p + j] =
                             low_value_vector[p + j + 1];
@@ -127,7 +127,7 @@ namespace AudioVideoCore
             if (position > -1)
             {
                 // Shifting up drops the old last entry and keeps the 16 values in ascending order.
-                for (i = (int)(kMaxResolution - 1); i > position; i--)
+                for (i = kMaxResolution - 1; i > position; i--)
                 {
                     low_value_vector[p + i] =
                         low_value_vector[p + i - 1];

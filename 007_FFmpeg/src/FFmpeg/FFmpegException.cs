@@ -27,7 +27,7 @@ namespace FFmpeg
         {
             // Sized to FFmpeg's maximum error string length, so av_strerror always has room for
             // the message.
-            var buf = stackalloc byte[(int)ffmpeg.AV_ERROR_MAX_STRING_SIZE];
+            var buf = stackalloc byte[ffmpeg.AV_ERROR_MAX_STRING_SIZE];
 
             ffmpeg.av_strerror(errorCode, buf, ffmpeg.AV_ERROR_MAX_STRING_SIZE);
 

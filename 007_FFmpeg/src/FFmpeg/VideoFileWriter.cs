@@ -89,7 +89,7 @@ namespace FFmpeg
 
             using (frame.FillAVPacket(packet))
             {
-                var stream = (AVStream*)context->streams[streamIndex];
+                var stream = context->streams[streamIndex];
 
                 var timestamp = Stopwatch.GetTimestamp();
 

@@ -170,7 +170,7 @@ namespace CameraCapture
         {
             switch (uMsg)
             {
-                case (uint)WM_DEVICECHANGE:
+                case WM_DEVICECHANGE:
                     StartTimer();
                     return (LRESULT)1;
             }

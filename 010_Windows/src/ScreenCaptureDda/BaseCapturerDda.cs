@@ -165,7 +165,7 @@ namespace ScreenCaptureDda
             d3d11Device.Ptr->CreateTexture2D(in description, null, &pStagingTexture)
                 .ThrowOnFailure("ID3D11Device.CreateTexture2D()")
                 ;
-            using ComPtr<ID3D11Texture2D> stagingTexture = (ID3D11Texture2D*)pStagingTexture;
+            using ComPtr<ID3D11Texture2D> stagingTexture = pStagingTexture;
             stagingTexture.Ptr->QueryInterface(typeof(ID3D11Resource).GUID, out var pStagingResource)
                 .ThrowOnFailure("ID3D11Texture2D.QueryInterface(ID3D11Resource)");
             this.stagingTexture = (ID3D11Resource*)pStagingResource;
@@ -186,7 +186,7 @@ namespace ScreenCaptureDda
                 // RowPitch can be wider than Width * 4 because of driver padding, so the span
                 // covers RowPitch * Height bytes to reach every mapped byte. The product is cast
                 // to int, so it must stay below 2^31 bytes.
-                Span<byte> capturedTextureData = new(mappedResource.pData, (int)((uint)mappedResource.RowPitch * captureArea.Height));
+                Span<byte> capturedTextureData = new(mappedResource.pData, (int)(mappedResource.RowPitch * captureArea.Height));
                 capturedTextureData.Fill(0);
             }
             finally
@@ -246,7 +246,7 @@ namespace ScreenCaptureDda
             var hr = dxgiOutput.Ptr->DuplicateOutput(d3d11DeviceAsUnknown, &pOutputDuplication);
             if (hr.Succeeded)
             {
-                outputDuplication = (IDXGIOutputDuplication*)pOutputDuplication;
+                outputDuplication = pOutputDuplication;
                 outputDuplication.Ptr->GetDesc(out var outputDuplicationDesc);
                 logger.LogInformation("Desktop image description: Width={width}, Height={height}, RefreshRate={refreshRateN}/{refreshRateD}, Format={format}, ScanlineOrdering={scanlineOrdering}, Scaling={scaling}, Rotation={rotation}, DesktopImageInSystemMemory={desktopImageInSystemMemory}",
                   outputDuplicationDesc.ModeDesc.Width,

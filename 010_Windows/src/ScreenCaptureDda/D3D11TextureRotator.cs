@@ -55,7 +55,7 @@ namespace ScreenCaptureDda
                             pClassLinkage: null,
                             &pVertexShader)
                         .ThrowOnFailure("ID3D11Device.CreateVertexShader()");
-                    vertexShader = (ID3D11VertexShader*)pVertexShader;
+                    vertexShader = pVertexShader;
                 }
 
                 fixed (byte* pPixelShaderBytecode = Resources.rotate_ps_4_0)
@@ -67,7 +67,7 @@ namespace ScreenCaptureDda
                             null,
                             &pPixelShader)
                         .ThrowOnFailure("ID3D11Device.CreatePixelShader()");
-                    pixelShader = (ID3D11PixelShader*)pPixelShader;
+                    pixelShader = pPixelShader;
                 }
 
                 // Dynamic with CPU write access, so the parameters can be updated every frame
@@ -83,7 +83,7 @@ namespace ScreenCaptureDda
                 ID3D11Buffer* pParamsBuffer;
                 d3d11Device.Ptr->CreateBuffer(&bufferDesc, pInitialData: null, &pParamsBuffer)
                     .ThrowOnFailure("ID3D11Device.CreateBuffer(paramsBuffer)");
-                paramsBuffer = (ID3D11Buffer*)pParamsBuffer;
+                paramsBuffer = pParamsBuffer;
             }
             catch
             {

@@ -57,8 +57,8 @@ namespace Dalvator
         private static bool IsEntireImageBlack(System.Drawing.Size imageSize, string sharedMemoryName)
         {
             using var sharedMemoryImage = new AudioVideoCore.SharedMemoryRawImage(new AudioVideoCore.ImageFormat(imageSize, AudioVideoCore.PixelFormat.BGRA), sharedMemoryName);
-            using var imageDataHandle = ((AudioVideoCore.RawImage)sharedMemoryImage).Data[0].Pin();
-            var pixelsCount = ((AudioVideoCore.RawImage)sharedMemoryImage).Format.Width * ((AudioVideoCore.RawImage)sharedMemoryImage).Format.Height;
+            using var imageDataHandle = sharedMemoryImage.Data[0].Pin();
+            var pixelsCount = sharedMemoryImage.Format.Width * sharedMemoryImage.Format.Height;
             unsafe
             {
                 var pixels = (uint*)imageDataHandle.Pointer;

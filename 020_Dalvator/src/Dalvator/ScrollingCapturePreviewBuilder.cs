@@ -834,7 +834,7 @@ namespace Dalvator
 
                 if ((inputRowIndex & 1) == 0)
                 {
-                    Buffer.MemoryCopy((void*)inputRow, (void*)pendingRow, inStride, inStride);
+                    Buffer.MemoryCopy(inputRow, (void*)pendingRow, inStride, inStride);
 
                     pendingInputRowIndex = inputRowIndex;
                     hasPendingRow = true;
@@ -847,7 +847,7 @@ namespace Dalvator
                 // a pair, the odd row is held instead and produces nothing.
                 if (!hasPendingRow || pendingInputRowIndex != inputRowIndex - 1)
                 {
-                    Buffer.MemoryCopy((void*)inputRow, (void*)pendingRow, inStride, inStride);
+                    Buffer.MemoryCopy(inputRow, (void*)pendingRow, inStride, inStride);
 
                     pendingInputRowIndex = inputRowIndex;
                     hasPendingRow = true;

@@ -166,7 +166,7 @@ namespace Dalvator
             VideoModuleResponse response = await currentConnection.SendCommandWithResponseAsync(VideoModuleCommand.togglePause, [], Timeout.InfiniteTimeSpan).ConfigureAwait(false);
             response.EnsureStatus(new[] { "ok" });
             // The paused flag is read from the response values starting at index 1.
-            return new VideoModuleProtocolReader((IReadOnlyCollection<string>)response.Values, 1).ReadFlag("paused");
+            return new VideoModuleProtocolReader(response.Values, 1).ReadFlag("paused");
         }
 
         public Task SetAudioDeviceAsync(AudioDataFlow dataFlow, string deviceId, bool isMuted)

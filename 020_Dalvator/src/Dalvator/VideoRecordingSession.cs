@@ -122,7 +122,7 @@ internal class VideoRecordingSession : BaseDisposable
         vm.CloseRequested += LowDiskSpaceWindowVM_CloseRequested;
         lowDiskSpaceWindow = new VideoRecordingLowDiskSpaceWindow { DataContext = vm };
         lowDiskSpaceWindow.DpiChanged += MessageWindow_DpiChanged;
-        lowDiskSpaceWindow.Owner = (Window?)overlayWindowManager!.GetSelectedContext()?.OverlayWindow;
+        lowDiskSpaceWindow.Owner = overlayWindowManager!.GetSelectedContext()?.OverlayWindow;
         lowDiskSpaceWindow.EnsureLayoutUpdated();
         PlaceMessageWindows();
         lowDiskSpaceWindow.ShowWindow();

@@ -110,7 +110,7 @@ public static class WindowExtensions
             if (e.OriginalSource == window)
             {
                 // SetWindowPos responsible for WM_DPICHANGED will return before we get here, so we have to wait until its done
-                window.Dispatcher.BeginInvoke((Action)InvalidatePlacement, DispatcherPriority.Loaded);
+                window.Dispatcher.BeginInvoke(InvalidatePlacement, DispatcherPriority.Loaded);
             }
         };
 
@@ -129,7 +129,7 @@ public static class WindowExtensions
         void OnDisplaySettingsChanged(object? sender, EventArgs e)
         {
             // Register a callback that will be invoked after the window.Dpi property updated.
-            window.Dispatcher.BeginInvoke((Action)InvalidatePlacement, DispatcherPriority.Background);
+            window.Dispatcher.BeginInvoke(InvalidatePlacement, DispatcherPriority.Background);
         }
 
         void InvalidatePlacement()

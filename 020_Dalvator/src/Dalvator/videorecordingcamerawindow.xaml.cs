@@ -66,7 +66,7 @@ public partial class VideoRecordingCameraWindow : PanelWindow
         videoRecordingCameraWindowVM.CanUpdateCameraCapturer = false;
         try
         {
-            PInvoke.SendMessage(hwnd, 274u, (WPARAM)(nuint)(61440u | resizingDirection), (LPARAM)(nint)0);
+            PInvoke.SendMessage(hwnd, 274u, (WPARAM)(61440u | resizingDirection), (LPARAM)0);
         }
         finally
         {
