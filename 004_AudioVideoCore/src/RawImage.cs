@@ -65,11 +65,12 @@ namespace AudioVideoCore
                 throw new ArgumentException("All stride values must be positive.", nameof(stride));
             for (int i = 0; i < data.Count; i++)
             {
-                // Each plane must be exactly Height rows of its stride, with no extra tail.
-                // Example: 640x480 BGRA with stride 2560 needs 1,228,800 bytes. Every plane is
-                // measured against the full image height.
-                if (format.Height * stride[i] != data[i].Length)
-                    throw new ArgumentException("The sizes of all data planes must be equal to the image height multiplied by the corresponding stride value.", nameof(stride));
+                // Each plane must be exactly its rows of its stride, with no extra tail.
+                // Example: 640x480 BGRA with stride 2560 needs 1,228,800 bytes. The chroma planes
+                // of the 4:2:0 formats (every plane after the first) hold half the rows, rounded up.
+                int rows = i > 0 ? (format.Height + 1) / 2 : format.Height;
+                if (rows * stride[i] != data[i].Length)
+                    throw new ArgumentException("The sizes of all data planes must be equal to the plane height multiplied by the corresponding stride value.", nameof(stride));
             }
 
             Format = format;

@@ -53,4 +53,14 @@ public class AudioVideoCoreTests
         Assert.All(silence.Data, plane => Assert.All(plane.ToArray(), b => Assert.Equal(128, b)));
         Assert.All(new SilentAudioFrame(new AudioFormat(8000, 1, SampleFormat.S16), 4, default).Data[0].ToArray(), b => Assert.Equal(0, b));
     }
+
+    [Fact]
+    public void ChromaPlanesOf420ImagesHoldHalfTheRowsRoundedUp()
+    {
+        // As FFmpegRawImage wraps a converted 4x3 frame: luma 3 rows, chroma 2 rows.
+        new RawImage(new ImageFormat(4, 3, PixelFormat.NV12), new Memory<byte>[] { new byte[12], new byte[8] }, new[] { 4, 4 });
+        new RawImage(new ImageFormat(4, 4, PixelFormat.YUV420P), new Memory<byte>[] { new byte[16], new byte[4], new byte[4] }, new[] { 4, 2, 2 });
+
+        Assert.Throws<ArgumentException>(() => new RawImage(new ImageFormat(4, 4, PixelFormat.NV12), new Memory<byte>[] { new byte[16], new byte[16] }, new[] { 4, 4 }));
+    }
 }
