@@ -104,12 +104,13 @@ public class RealTimeVideoFileUploader : BaseDisposable
         await fileUrlTcs.Task.WaitAsync(cancellationToken).ConfigureAwait(false);
 
     /// <summary>
-    /// Marks the recording as finished; the file size is read from disk at this point.
+    /// Marks the recording as finished; the file size is read from disk before the reader is
+    /// told, so the upload loop that the reader then ends sees it.
     /// </summary>
     public void Complete()
     {
-        fileReader.Complete();
         FileSize = new FileInfo(filePath).Length;
+        fileReader.Complete();
     }
 
     private async Task UploadChunk(FileChunk chunk, CancellationToken cancellationToken)
