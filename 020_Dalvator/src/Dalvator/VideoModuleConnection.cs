@@ -87,12 +87,12 @@ namespace Dalvator
 
                     string message = Encoding.UTF8.GetString(buffer, 0, bytesRead);
                     // A bad single message is only logged, so the loop keeps reading the following
-                    // ones.
+                    // ones; an unmatched response (InvalidDataException) ends the connection.
                     try
                     {
                         ProcessMessage(message);
                     }
-                    catch (Exception ex)
+                    catch (Exception ex) when (ex is not InvalidDataException)
                     {
                         logger.LogError(ex, "Error processing message \"{message}\"", message);
                     }
@@ -278,7 +278,7 @@ namespace Dalvator
                 {
                     // Response doesn't match any sent command, we can't really recover from this
                     // (we can't guarantee that the response will reach the right waiter), so we terminate the connection
-                    throw new FormatException("Response does not match any sent command.");
+                    throw new InvalidDataException("Response does not match any sent command.");
                 }
 
                 // The waiter is dequeued before parsing, so a malformed response still uses up its
@@ -334,7 +334,8 @@ namespace Dalvator
         }
 
         /// <summary>
-        /// Closes the pipe and cancels processing of this connection.
+        /// Cancels processing of this connection; the reading then ends and the accept loop, which
+        /// owns the pipe, closes it.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
