@@ -20,7 +20,7 @@ namespace ScreenCapture
             {
                 throw new ArgumentNullException(nameof(hBitmap));
             }
-            if (!format.PixelFormat.In(PixelFormat.Rgba32, PixelFormat.Argb32))
+            if (!format.PixelFormat.In(PixelFormat.Bgra32, PixelFormat.Argb32))
             {
                 throw new ArgumentException($"Unsupported pixel format: {format.PixelFormat}.", nameof(format));
             }

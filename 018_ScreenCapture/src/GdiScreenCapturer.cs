@@ -76,7 +76,7 @@ namespace ScreenCapture
                     throw new WinApiException("BitBlt()", new Win32Exception());
                 }
 
-                return new GdiRawImage(new ImageFormat(rect.Width, rect.Height, PixelFormat.Rgba32), data, hBitmap);
+                return new GdiRawImage(new ImageFormat(rect.Width, rect.Height, PixelFormat.Bgra32), data, hBitmap);
             }
             catch
             {

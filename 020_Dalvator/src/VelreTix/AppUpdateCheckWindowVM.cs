@@ -45,8 +45,8 @@ namespace VelreTix
         /// Cancelled in Dispose to stop the download. It is disposed only after downloadUpdatesTask
         /// finishes, so the running request never sees a disposed token source.
         /// </summary>
-        private readonly CancellationTokenSource cts = new();
-        private readonly Task downloadUpdatesTask;
+        internal readonly CancellationTokenSource cts = new();
+        internal Task downloadUpdatesTask;
         private bool isDisposed;
 
         [ObservableProperty]
@@ -136,7 +136,7 @@ namespace VelreTix
         /// Expects a WPF FlowDocument root whose direct Section children each carry one descendant
         /// tagged VersionNumber. A section without that tag throws a NullReferenceException.
         /// </summary>
-        protected void SetFlowDocument(XDocument updates)
+        internal void SetFlowDocument(XDocument updates)
         {
             var namespaceMgr = new XmlNamespaceManager(
                 updates.CreateNavigator().NameTable);

@@ -5,7 +5,7 @@ namespace ScreenRecorder.Commands
 {
     /// <summary>
     /// Maps a command name, matched case-sensitively, to a command object. Argument-less commands
-    /// reject any arguments, and start and screenshot check their own.
+    /// reject any arguments, and start, screenshot, captureStart and captureGetFrame check their own.
     /// </summary>
     public class CommandFactory
     {
@@ -59,6 +59,16 @@ namespace ScreenRecorder.Commands
                     return new TogglePauseCommand();
                 case "screenshot":
                     return new ScreenshotCommand(commandArgs);
+                case "captureStart":
+                    return new CaptureStartCommand(commandArgs);
+                case "captureStop":
+                    if (commandArgs.Count > 0)
+                    {
+                        throw new FormatException($"Invalid number of arguments: required 0, received {commandArgs.Count}.");
+                    }
+                    return new CaptureStopCommand();
+                case "captureGetFrame":
+                    return new CaptureGetFrameCommand(commandArgs);
                 case "terminate":
                     if (commandArgs.Count > 0)
                     {

@@ -106,10 +106,12 @@ namespace VelreTix.UseCases
             {
                 AppLogger.Logger.Info("Upload canceled");
                 _canceled = true;
+                url = null;
             }
             catch (Exception ex)
             {
                 AppLogger.Logger.Error("SendFileUseCase Failed: " + ex.Message);
+                url = null;
 
                 if (_fileInfo.Type == (int)Enums.FileUploadType.File)
                 {
@@ -135,8 +137,7 @@ namespace VelreTix.UseCases
                 uploadProgressForm?.Dispose();
             }
 
-            // Reached after cancel and failure too, so url is returned even when nothing was
-            // uploaded.
+            // Reached after cancel and failure too; url is null then, as nothing was uploaded.
             AppLogger.Logger.Info("Upload completed");
             return url;
         }
