@@ -65,7 +65,7 @@ namespace AudioVideoCore
                 throw new ArgumentException("All stride values must be positive.", nameof(stride));
             for (int i = 0; i < data.Count; i++)
             {
-                // Each plane must be exactly its rows of its stride, with no extra tail.
+                // Each plane must be exactly its number of rows times its stride, with no extra tail.
                 // Example: 640x480 BGRA with stride 2560 needs 1,228,800 bytes. The chroma planes
                 // of the 4:2:0 formats (every plane after the first) hold half the rows, rounded up.
                 int rows = i > 0 ? (format.Height + 1) / 2 : format.Height;
